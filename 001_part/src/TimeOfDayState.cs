@@ -1,0 +1,8 @@
+/// <summary>
+/// Two-state time of day.
+/// </summary>
+public enum TimeOfDayState 
+{
+    Day,
+    Night
+}
