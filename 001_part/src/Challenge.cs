@@ -128,7 +128,7 @@ public class Challenge
 
         SetId();
 
-        if (Period == ChallengePeriod.Round)
+        if (Period == ChallengePeriod.Session)
         {
             if (amount >= Amount)
             {

@@ -127,7 +127,7 @@ public class GameplayManager : MonoBehaviour {
     public Vector3      StartRotation = Vector3.zero;
 
     [NTExposedProperty("Time of day the gameplay will take place in")]
-    public TimeOfDayState TimeOfDay = TimeOfDayState.Morning;
+    public TimeOfDayState TimeOfDay = TimeOfDayState.Day;
 
     [NTExposedProperty("Environment effect to use for level")]
     public GameObject   EnvironmentEffect;

@@ -18,7 +18,8 @@ public class Navigable : Destructible, IPausable, IDamagable
 		None, 		/**< No navigation points, use target info */
 		Normal,		/**< Traverses the nav points in order from the first to the last */
 		Loop,		/**< Traverses the nav points cyclicly */
-		Random		/**< Traverses the nav points randomly */
+		Random,		/**< Traverses the nav points randomly */
+		Ground		/**< Ground unit: a trigger zone turns it off even when NavigablesRemainActive */
 	}
 
 	public enum ActionType	/**< What the unit will do on action */

@@ -53,7 +53,7 @@ public class NTExposedClassAttribute : Attribute
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
 public class NTExposedClassRequirementsAttribute : Attribute
 {
-	public NTExposedClassRequirementsAttribute(string[] requirements)
+	public NTExposedClassRequirementsAttribute(params string[] requirements)
 	{
 		Requirements = requirements;
 	}

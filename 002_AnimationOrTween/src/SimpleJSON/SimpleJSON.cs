@@ -379,4 +379,31 @@ namespace SimpleJSON
             return JSONNode.Parse(aJSON);
 		}
 	}
+
+    public class JSONNode
+    {
+        public virtual JSONNode this[int aIndex] { get { throw null; } set { } }
+        public virtual JSONNode this[string aKey] { get { throw null; } set { } }
+        public virtual string Value { get { throw null; } set { } }
+        public virtual int Count { get { throw null; } }
+        public virtual void Add(string aKey, JSONNode aItem) { }
+        public virtual JSONNode Remove(string aKey) { throw null; }
+        public virtual JSONNode Remove(int aIndex) { throw null; }
+        public virtual JSONNode Remove(JSONNode aNode) { throw null; }
+        public virtual IEnumerable<JSONNode> Childs { get { throw null; } }
+        public virtual string ToString(string aPrefix) { throw null; }
+        public virtual void Serialize(System.IO.BinaryWriter aWriter) { }
+        public virtual int AsInt { get { throw null; } set { } }
+        public virtual float AsFloat { get { throw null; } set { } }
+        public virtual double AsDouble { get { throw null; } set { } }
+        public virtual bool AsBool { get { throw null; } set { } }
+        internal static string Escape(string aText) { throw null; }
+        public static JSONNode Parse(string aJSON) { throw null; }
+        public static implicit operator string(JSONNode d) { throw null; }
+    }
+    internal class JSONLazyCreator : JSONNode
+    {
+        public JSONLazyCreator(JSONNode aNode) { }
+        public JSONLazyCreator(JSONNode aNode, string aKey) { }
+    }
 }
