@@ -61,6 +61,10 @@ namespace UnityEngine
         /// Text that Input.inputString reports in the next frame.
         public static void Type(string text) { throw null; }
 
+        /// Engine side: calls the named message (any access level, on the class or its bases) on every
+        /// MonoBehaviour of the GameObject, with the argument when the method takes one.
+        internal static void Send(GameObject go, string message, object argument) { throw null; }
+
         /// The active root objects of the scene (and the persistent ones), for the host's `show`.
         public static IEnumerable<GameObject> Roots { get { throw null; } }
     }

@@ -33,6 +33,10 @@ namespace UnityEngine
     {
         public static Collider[] OverlapSphere(Vector3 position, float radius) { throw null; }
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) { throw null; }
+        /// Host side: one physics step after the FixedUpdate messages (rigidbodies, trigger enter/exit, agents).
+        internal static void Simulate(float deltaTime) { }
+        /// Host side: forget colliders' contacts and the layer table (Engine.Reset).
+        internal static void Clear() { }
     }
 
     // ------------------------------------------------------------------ navigation (in namespace UnityEngine in Unity 4; UnityEngine.AI from 5.5)
