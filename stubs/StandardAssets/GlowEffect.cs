@@ -1,6 +1,6 @@
-using System;
-using System.Collections.Generic;
+// Stand-in for the Unity Pro Standard Assets glow image effect: a plain component that can be switched on and off (nothing is rendered).
 using UnityEngine;
 
-// Unity Pro Standard Assets image effect (not in the project)
-public class GlowEffect : MonoBehaviour { }
+public class GlowEffect : MonoBehaviour
+{
+}
