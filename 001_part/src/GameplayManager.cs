@@ -362,7 +362,7 @@ public class GameplayManager : MonoBehaviour {
         // The static projectile speed is restored before live projectiles are removed.
         Projectile.SlowAll(1f);
         foreach (Projectile projectile in FindObjectsOfType<Projectile>()) {
-            Destroy(projectile);
+            Destroy(projectile.gameObject);
         }
 
         foreach (Mission mission in Missions) {
@@ -972,6 +972,10 @@ public class GameplayManager : MonoBehaviour {
             case GameStatus.GameOver:
                 m_allowedInput = false;
                 m_challengeRecorder.Evaluate();
+                Level level = GameState.Instance.GetLevel(Application.loadedLevelName);
+                if (level != null) {
+                    level.Process(m_score, System.TimeSpan.FromSeconds(m_playingTime));
+                }
                 break;
             case GameStatus.Playing:
                 m_allowedInput = true;

@@ -1099,10 +1099,10 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
     /// </summary>
     public void FireFlares()
     {
-        // Flares work only while Flying during active gameplay with stock left. Nothing here
-        // lowers FlareAmount.
+        // Flares work only while Flying during active gameplay with stock left; each firing uses one.
         if (FlaresSupported && GameplayManager.IsPlaying && FlareAmount > 0 && (int)FlyingStatus == (int)FlyingState.Flying)
         {
+            FlareAmount--;
             m_flaresSound.Play();
             m_flaresEffect = Instantiate(FlaresEffect, transform.position, Quaternion.identity) as GameObject;
             if (OnFiredFlares != null)

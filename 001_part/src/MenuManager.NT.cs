@@ -10,7 +10,7 @@ public class MenuManager : MonoBehaviour
     private enum ScreenType
     {
         HelicopterScreen,
-        ResetScreen,
+        ResetGameScreen,
         CreditsScreen,
         OptionsScreen,
         LeaderboardScreen,
@@ -405,7 +405,7 @@ public class MenuManager : MonoBehaviour
             case ScreenType.OptionsScreen:
                 SelectOption();
                 break;
-            case ScreenType.ResetScreen:
+            case ScreenType.ResetGameScreen:
                 ResetGame();
                 break;
         }
@@ -455,7 +455,7 @@ public class MenuManager : MonoBehaviour
         {
             case ScreenType.OptionsScreen:
                 break;
-            case ScreenType.ResetScreen:
+            case ScreenType.ResetGameScreen:
             case ScreenType.CreditsScreen:
             case ScreenType.LeaderboardScreen:
                 // Left and right move through a fixed order of tabs: Options, Leaderboard, Rank,
@@ -482,7 +482,7 @@ public class MenuManager : MonoBehaviour
             case ScreenType.OptionsScreen:
                 SwitchScreen(k_leaderboardScreen);
                 break;
-            case ScreenType.ResetScreen:
+            case ScreenType.ResetGameScreen:
             case ScreenType.CreditsScreen:
                 SwitchScreen(k_optionsScreen);
                 break;
@@ -535,7 +535,7 @@ public class MenuManager : MonoBehaviour
         if (String.Compare(screen, k_resetGameScreen) == 0)
         {
             activateScreen(m_resetGameScreen);
-            m_currentScreenType = ScreenType.ResetScreen;
+            m_currentScreenType = ScreenType.ResetGameScreen;
         }
         else if (String.Compare(screen, k_creditsScreen) == 0)
         {

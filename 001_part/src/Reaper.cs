@@ -182,11 +182,9 @@ public class Reaper : SpecialWeapon
                     // Move towards the enemy's position
                     m_reaperAim.position = Vector3.Lerp(m_reaperAim.position, m_currentEnemy.TargetPosition, Time.deltaTime * AimSpeeed);
 
-                    // Explode if close
-                    if (Vector3.Distance(m_reaperAim.position, m_currentEnemy.TargetPosition) < 1f)
+                    // Explode if close, once ReloadTime has passed since the last strike
+                    if (Vector3.Distance(m_reaperAim.position, m_currentEnemy.TargetPosition) < 1f && Time.time > m_reloadtimer)
                     {
-                        // There is no cooldown in the shown code, so an explosion fires every
-                        // frame while the aim stays within 1 unit of a living target.
                         m_reloadtimer = Time.time + ReloadTime;
                         Instantiate(ExplosionEffect, m_currentEnemy.TargetPosition, Quaternion.identity);
                         GameplayManager.Explosion(m_currentEnemy.TargetPosition, Radius, Damage, Unit.Reaper, WeaponType.Projectile, gameObject.layer);

@@ -129,10 +129,8 @@ public class GamePad : MonoBehaviour
 	
 	private void Awake()
 	{
-		// The stored preference is read, but the next line leaves gamepad input off after Awake
-		// whatever was stored. Allow can turn it back on.
+		// The stored preference decides (on by default); Allow changes it.
 		ms_allowed = EncryptedPlayerPrefs.GetInt(k_gamepadOption, 1) == 1;
-        ms_allowed = false;
     }
 
 	private void Start()
@@ -152,6 +150,45 @@ public class GamePad : MonoBehaviour
         {
             return;
         }
+
+		// Looks for a pad until one is found (or every few seconds when asked to keep checking).
+		if ((ms_gamePad == GamePadType.None || CheckGamePadConnection) && (m_checkTimer == null || Time.time > m_checkTimer.Value))
+		{
+			m_checkTimer = Time.time + k_checkingTime;
+			CheckController();
+		}
+
+		if (ms_gamePad == GamePadType.None)
+		{
+			return;
+		}
+
+		GetMove();
+		GetLook();
+		ProcessMove();
+		ProcessLook();
+
+		ProcessGamePadButton(OnBack, GamePadInputType.Back);
+		ProcessGamePadButton(OnStart, GamePadInputType.Start);
+		ProcessGamePadButton(OnAlt0, GamePadInputType.A);
+		ProcessGamePadButton(OnAlt1, GamePadInputType.B);
+		ProcessGamePadButton(OnAlt2, GamePadInputType.X);
+		ProcessGamePadButton(OnAlt3, GamePadInputType.Y);
+		ProcessGamePadButton(OnRightTrigger, GamePadInputType.RightTrigger);
+		ProcessGamePadButton(OnLeftTrigger, GamePadInputType.LeftTrigger);
+		ProcessGamePadButton(OnRightShoulder, GamePadInputType.RightShoulder);
+		ProcessGamePadButton(OnLeftShoulder, GamePadInputType.LeftShoulder);
+		ProcessGamePadButton(OnRightAnalog, GamePadInputType.RightAnalog);
+		ProcessGamePadButton(OnLeftAnalog, GamePadInputType.LeftAnalog);
+		ProcessGamePadButton(OnDPadUp, GamePadInputType.DPadUp);
+		ProcessGamePadButton(OnDPadDown, GamePadInputType.DPadDown);
+		ProcessGamePadButton(OnDPadLeft, GamePadInputType.DPadLeft);
+		ProcessGamePadButton(OnDPadRight, GamePadInputType.DPadRight);
+
+		ProcessGamePadButtonDown(OnRightTriggerDown, GamePadInputType.RightTrigger);
+		ProcessGamePadButtonDown(OnLeftTriggerDown, GamePadInputType.LeftTrigger);
+		ProcessGamePadButtonDown(OnRightShoulderDown, GamePadInputType.RightShoulder);
+		ProcessGamePadButtonDown(OnLeftShoulderDown, GamePadInputType.LeftShoulder);
     }
 	
 	/// <summary>
