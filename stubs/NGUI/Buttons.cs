@@ -118,7 +118,7 @@ public class UIButtonMessage : MonoBehaviour
         GameObject receiver = target != null ? target : gameObject;
         if (!includeChildren)
         {
-            receiver.transform.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+            receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
             return;
         }
         foreach (Transform child in receiver.GetComponentsInChildren<Transform>())
@@ -180,7 +180,7 @@ public class UIPopupList : MonoBehaviour
                 mSelection = value;
                 if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
                 {
-                    eventReceiver.transform.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+                    eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
                 }
             }
         }

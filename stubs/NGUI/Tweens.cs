@@ -69,7 +69,7 @@ public abstract class UITweener : MonoBehaviour
             }
             if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
             {
-                eventReceiver.transform.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
+                eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
             }
             return;
         }
@@ -84,11 +84,11 @@ public abstract class UITweener : MonoBehaviour
         enabled = true;
     }
 
-    /// Back to the start of the current direction: 0 going forward, 1 going in reverse.
+    /// Back to the first frame (factor 0), the delay to wait again.
     public void Reset()
     {
         mStarted = false;
-        mFactor = mSign < 0f ? 1f : 0f;
+        mFactor = 0f;
         OnUpdate(mFactor);
     }
 
