@@ -1,5 +1,4 @@
 // NGUI 2.x stand-in: interaction scripts that answer the OnHover/OnPress/OnClick/OnDrag messages sent to widgets.
-using System;
 using System.Collections.Generic;
 using AnimationOrTween;
 using UnityEngine;
