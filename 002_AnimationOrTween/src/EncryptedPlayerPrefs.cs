@@ -1,16 +1,53 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The store for progress, purchases and stats, kept in PlayerPrefs under the same keys (no cipher).
+/// A true save argument, and the two-argument SetInt, write the prefs at once.
+/// </summary>
 public static class EncryptedPlayerPrefs
 {
-    public static int GetInt(string key) { throw null; }
-    public static int GetInt(string key, int defaultValue) { throw null; }
-    public static string GetString(string key, string defaultValue) { throw null; }
-    public static void SetInt(string key, int value) { }
-    public static void SetInt(string key, int value, bool save) { } // 3rd arg: probably 'save now'
-    public static void SetString(string key, string value, bool save) { }
-    public static void Save() { }
+    public static int GetInt(string key)
+    {
+        return PlayerPrefs.GetInt(key, 0);
+    }
+
+    public static int GetInt(string key, int defaultValue)
+    {
+        return PlayerPrefs.GetInt(key, defaultValue);
+    }
+
+    public static string GetString(string key, string defaultValue)
+    {
+        return PlayerPrefs.GetString(key, defaultValue);
+    }
+
+    public static void SetInt(string key, int value)
+    {
+        SetInt(key, value, true);
+    }
+
+    public static void SetInt(string key, int value, bool save)
+    {
+        PlayerPrefs.SetInt(key, value);
+        if (save)
+        {
+            Save();
+        }
+    }
+
+    public static void SetString(string key, string value, bool save)
+    {
+        PlayerPrefs.SetString(key, value);
+        if (save)
+        {
+            Save();
+        }
+    }
+
+    public static void Save()
+    {
+        PlayerPrefs.Save();
+    }
 }
 
-namespace ElnoTec { } // only has to exist: 'using ElnoTec;' in NTInternalStore.cs
+namespace ElnoTec { }

@@ -1,13 +1,54 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 
-// app-wide (persistent) singleton: GameState, NTAdvertising, NTAnalytics, NTInternalStore, NTLeaderboards,
-// NTLocalNotification, NTMusic, NTPlatformServices, NTReview, NTStats, (missing) NTStore
+/// <summary>
+/// The one app-wide instance of T: the first one found in the loaded scenes, else a new GameObject
+/// named after T. It is kept across scene loads; a later duplicate (a scene placing the same prefab
+/// again) destroys its own GameObject. Init runs once, from Awake of the kept instance.
+/// </summary>
 public class MonoGlobalSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
-    public static T Instance { get { throw null; } }
+    private static T s_instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (s_instance == null)
+            {
+                s_instance = (T)FindObjectOfType(typeof(T));
+                if (s_instance == null)
+                {
+                    s_instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                }
+            }
+            return s_instance;
+        }
+    }
+
+    private void Awake()
+    {
+        if (s_instance == null)
+        {
+            s_instance = (T)(object)this;
+        }
+        else if (s_instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        DontDestroyOnLoad(gameObject);
+        Init();
+    }
+
     protected virtual void Init() { }
-    protected virtual void OnDestroy() { }
+
+    protected virtual void OnDestroy()
+    {
+        if (System.Object.ReferenceEquals(s_instance, this))
+        {
+            s_instance = null;
+        }
+    }
+
     protected virtual void OnApplicationQuit() { }
 }

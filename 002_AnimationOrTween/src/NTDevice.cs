@@ -1,8 +1,10 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-
+/// <summary>
+/// The power profile of the device: this build runs on desktop hosts, which are High.
+/// </summary>
 public static class NTDevice
 {
-    public static PowerProfile PowerProfile { get { throw null; } }
+    public static PowerProfile PowerProfile
+    {
+        get { return PowerProfile.High; }
+    }
 }

@@ -1,8 +1,12 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// A native alert cannot be shown here, so the message is logged.
+/// </summary>
 public static class NTMessageBox
 {
-    public static void Show(string message) { }
+    public static void Show(string message)
+    {
+        Debug.Log(message);
+    }
 }
