@@ -321,7 +321,7 @@ namespace UnityEngine
 
         internal static int NameToLayer(string name)
         {
-            return Array.IndexOf(s_layers, name);
+            return string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(s_layers, name);
         }
 
         public static void SetScreen(int width, int height)
@@ -855,7 +855,7 @@ namespace UnityEngine
             }
             if (owner.m_destroyed || !owner.m_gameObject.Running)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 coroutine.m_done = true;
                 return coroutine;
             }

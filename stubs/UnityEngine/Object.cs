@@ -227,7 +227,7 @@ namespace UnityEngine
                 bool engineType = declaring.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo field in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || field.IsInitOnly)
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
                     {
                         continue;
                     }
@@ -310,7 +310,7 @@ namespace UnityEngine
 
         static bool UserSerializable(Type type)
         {
-            return type.IsSerializable && !type.IsAbstract && !type.IsGenericType && !type.IsInterface
+            return type.IsDefined(typeof(SerializableAttribute), false) && !type.IsAbstract && !type.IsGenericType && !type.IsInterface
                 && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly
                 && type.Assembly != typeof(Object).Assembly;
         }

@@ -24,7 +24,7 @@ namespace UnityEngine
     {
         public static float time { get { return (float)(Engine.s_inFixedStep ? Engine.s_fixedTime : Engine.s_time); } }
         public static float deltaTime { get { return Engine.s_inFixedStep ? Engine.FixedStep : Engine.s_deltaTime; } }
-        public static float timeSinceLevelLoad { get { return time - (float)Engine.s_levelLoadTime; } }
+        public static float timeSinceLevelLoad { get { return Math.Max(0f, time - (float)Engine.s_levelLoadTime); } }
     }
     public sealed class Debug
     {
