@@ -12,7 +12,7 @@ namespace UnityEngine
         /// Fixed time step of FixedUpdate and the physics step (Unity's default 0.02 s).
         public static float FixedStep = 0.02f;
 
-        static readonly string[] s_builtinLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water" };
+        static readonly string[] s_builtinLayers = { "Default", "TransparentFX", "Ignore Raycast", null, "Water" };
 
         internal static List<GameObject> s_objects = new List<GameObject>();
         internal static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
@@ -27,7 +27,6 @@ namespace UnityEngine
         static string s_loadedScene;
         static bool s_quit;
         internal static Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
-        internal static string[] s_layers = (string[])s_builtinLayers.Clone();
         internal static int s_screenWidth = 1024, s_screenHeight = 768;
 
         internal static int s_frame;
@@ -63,7 +62,7 @@ namespace UnityEngine
             s_quit = false;
             s_resources = new Dictionary<string, Object>();
             ResourcesFolder = null;
-            s_layers = (string[])s_builtinLayers.Clone();
+            LayerMask.Names = (string[])s_builtinLayers.Clone();
             s_screenWidth = 1024;
             s_screenHeight = 768;
             s_frame = 0;
@@ -316,12 +315,7 @@ namespace UnityEngine
         /// Layer names by index, for LayerMask.NameToLayer.
         public static void SetLayers(params string[] names)
         {
-            s_layers = (string[])names.Clone();
-        }
-
-        internal static int NameToLayer(string name)
-        {
-            return string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(s_layers, name);
+            LayerMask.Names = (string[])names.Clone();
         }
 
         public static void SetScreen(int width, int height)

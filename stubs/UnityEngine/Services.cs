@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -429,7 +428,7 @@ namespace UnityEngine
                 }
                 if (Array.IndexOf(s_textExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)
                 {
-                    asset = MakeTextAsset(File.ReadAllText(file));
+                    asset = new TextAsset(File.ReadAllText(file));
                 }
                 else
                 {
@@ -440,34 +439,6 @@ namespace UnityEngine
                 return asset;
             }
             return null;
-        }
-
-        // TextAsset is a state holder of its own (Components.cs): its text is given through a (string)
-        // constructor when it has one, else through the text property's setter or its backing field.
-        static TextAsset MakeTextAsset(string text)
-        {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            ConstructorInfo withText = typeof(TextAsset).GetConstructor(flags, null, new Type[] { typeof(string) }, null);
-            if (withText != null)
-            {
-                return (TextAsset)withText.Invoke(new object[] { text });
-            }
-            TextAsset asset = (TextAsset)Activator.CreateInstance(typeof(TextAsset), true);
-            PropertyInfo property = typeof(TextAsset).GetProperty("text", flags);
-            if (property != null && property.GetSetMethod(true) != null)
-            {
-                property.SetValue(asset, text, null);
-                return asset;
-            }
-            foreach (FieldInfo field in typeof(TextAsset).GetFields(flags | BindingFlags.DeclaredOnly))
-            {
-                if (field.FieldType == typeof(string))
-                {
-                    field.SetValue(asset, text);
-                    break;
-                }
-            }
-            return asset;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
