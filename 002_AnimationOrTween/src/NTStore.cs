@@ -84,6 +84,7 @@ public class NTStore : MonoGlobalSingleton<NTStore>
             product.BeenPurchased = true;
             EncryptedPlayerPrefs.SetInt(k_productKey + productId, 1, false);
         }
+        NTStats.Instance.PurchaseMade();
         EncryptedPlayerPrefs.Save();
         Debug.Log("NT Store purchase made: " + productId);
     }
