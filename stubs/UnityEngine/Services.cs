@@ -44,7 +44,16 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? "");
+            List<string> frames = new List<string>();
+            foreach (string frame in (exception.StackTrace ?? "").Split('\n'))
+            {
+                if (frame.Contains(" System.Reflection.") || frame.Contains(" InvokeStub_"))
+                {
+                    break;
+                }
+                frames.Add(frame.TrimEnd('\r'));
+            }
+            Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, string.Join(Environment.NewLine, frames));
         }
 
         public static bool isDebugBuild { get { return Engine.DebugBuild; } }
