@@ -1,5 +1,4 @@
 // NGUI 2.x stand-in: interaction scripts that answer the OnHover/OnPress/OnClick/OnDrag messages sent to widgets.
-using System;
 using System.Collections.Generic;
 using AnimationOrTween;
 using UnityEngine;
@@ -118,7 +117,7 @@ public class UIButtonMessage : MonoBehaviour
         GameObject receiver = target != null ? target : gameObject;
         if (!includeChildren)
         {
-            receiver.transform.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+            receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
             return;
         }
         foreach (Transform child in receiver.GetComponentsInChildren<Transform>())
@@ -180,7 +179,7 @@ public class UIPopupList : MonoBehaviour
                 mSelection = value;
                 if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
                 {
-                    eventReceiver.transform.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+                    eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
                 }
             }
         }
