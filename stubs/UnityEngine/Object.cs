@@ -567,19 +567,6 @@ namespace UnityEngine
             return (T)GetComponent(typeof(T));
         }
 
-        public T[] GetComponents<T>() where T : Component
-        {
-            List<T> list = new List<T>();
-            foreach (Component component in m_components)
-            {
-                if (component is T)
-                {
-                    list.Add((T)component);
-                }
-            }
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() where T : Component
         {
             T[] found = GetComponentsInChildren<T>(false);
@@ -617,16 +604,6 @@ namespace UnityEngine
                     child.m_gameObject.CollectInChildren(list, includeInactive);
                 }
             }
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, SendMessageOptions options)

@@ -476,10 +476,6 @@ namespace UnityEngine
         EventType m_type;
         Vector2 m_delta;
 
-        public Event()
-        {
-        }
-
         internal Event(EventType type, Vector2 delta)
         {
             m_type = type;
