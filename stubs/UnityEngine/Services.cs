@@ -155,53 +155,8 @@ namespace UnityEngine
         /// seen in two frames, so the press is held for one frame.
         internal static void BeginFrame()
         {
-            List<KeyCode> pressed = new List<KeyCode>();
-            int used = 0;
-            foreach (KeyValuePair<KeyCode, bool> change in s_pendingKeys)
-            {
-                if (!change.Value && pressed.Contains(change.Key))
-                {
-                    break;
-                }
-                used++;
-                if (change.Value)
-                {
-                    if (s_keys.Add(change.Key))
-                    {
-                        s_keysDown.Add(change.Key);
-                    }
-                    pressed.Add(change.Key);
-                }
-                else if (s_keys.Remove(change.Key))
-                {
-                    s_keysUp.Add(change.Key);
-                }
-            }
-            s_pendingKeys.RemoveRange(0, used);
-
-            List<string> pressedButtons = new List<string>();
-            used = 0;
-            foreach (KeyValuePair<string, bool> change in s_pendingButtons)
-            {
-                if (!change.Value && pressedButtons.Contains(change.Key))
-                {
-                    break;
-                }
-                used++;
-                if (change.Value)
-                {
-                    if (s_buttons.Add(change.Key))
-                    {
-                        s_buttonsDown.Add(change.Key);
-                    }
-                    pressedButtons.Add(change.Key);
-                }
-                else
-                {
-                    s_buttons.Remove(change.Key);
-                }
-            }
-            s_pendingButtons.RemoveRange(0, used);
+            TakeChanges(s_pendingKeys, s_keys, s_keysDown, s_keysUp);
+            TakeChanges(s_pendingButtons, s_buttons, s_buttonsDown, null);
 
             s_text = s_pendingText;
             s_pendingText = "";
@@ -245,6 +200,33 @@ namespace UnityEngine
                 }
             }
             s_touch.m_position = s_pointer;
+        }
+
+        static void TakeChanges<T>(List<KeyValuePair<T, bool>> pending, HashSet<T> held, HashSet<T> down, HashSet<T> up)
+        {
+            List<T> pressed = new List<T>();
+            int used = 0;
+            foreach (KeyValuePair<T, bool> change in pending)
+            {
+                if (!change.Value && pressed.Contains(change.Key))
+                {
+                    break;
+                }
+                used++;
+                if (change.Value)
+                {
+                    if (held.Add(change.Key))
+                    {
+                        down.Add(change.Key);
+                    }
+                    pressed.Add(change.Key);
+                }
+                else if (held.Remove(change.Key) && up != null)
+                {
+                    up.Add(change.Key);
+                }
+            }
+            pending.RemoveRange(0, used);
         }
 
         /// OnGUI events of this frame: the pointer's, then a repaint.
