@@ -137,11 +137,61 @@ public class GamePad : MonoBehaviour
 	{
 		// Starts in the non-controller layout until a controller is detected.
 		HideGamePadUI();
+
+		if (DebugButtonsOn)
+		{
+			OnGamePadUpdated += ControllerFoundEvent;
+			OnBack += BackEvent;
+			OnStart += StartEvent;
+			OnRightTrigger += RightTriggerEvent;
+			OnLeftTrigger += LeftTriggerEvent;
+			OnRightShoulder += RightShoulderEvent;
+			OnLeftShoulder += LeftShoulderEvent;
+			OnRightAnalog += RightAnalogEvent;
+			OnLeftAnalog += LeftAnalogEvent;
+			OnAlt0 += Alt0Event;
+			OnAlt1 += Alt1Event;
+			OnAlt2 += Alt2Event;
+			OnAlt3 += Alt3Event;
+			OnDPadRight += DPadRightEvent;
+			OnDPadLeft += DPadLeftEvent;
+			OnDPadUp += DPadUpEvent;
+			OnDPadDown += DPadDownEvent;
+		}
+		if (DebugSticksOn)
+		{
+			OnMoveStick += MoveStickEvent;
+			OnLookStick += LookStickEvent;
+		}
 	}
 	
 	private void OnDestroy()
 	{
-
+		if (DebugButtonsOn)
+		{
+			OnGamePadUpdated -= ControllerFoundEvent;
+			OnBack -= BackEvent;
+			OnStart -= StartEvent;
+			OnRightTrigger -= RightTriggerEvent;
+			OnLeftTrigger -= LeftTriggerEvent;
+			OnRightShoulder -= RightShoulderEvent;
+			OnLeftShoulder -= LeftShoulderEvent;
+			OnRightAnalog -= RightAnalogEvent;
+			OnLeftAnalog -= LeftAnalogEvent;
+			OnAlt0 -= Alt0Event;
+			OnAlt1 -= Alt1Event;
+			OnAlt2 -= Alt2Event;
+			OnAlt3 -= Alt3Event;
+			OnDPadRight -= DPadRightEvent;
+			OnDPadLeft -= DPadLeftEvent;
+			OnDPadUp -= DPadUpEvent;
+			OnDPadDown -= DPadDownEvent;
+		}
+		if (DebugSticksOn)
+		{
+			OnMoveStick -= MoveStickEvent;
+			OnLookStick -= LookStickEvent;
+		}
 	}
 	
 	private void FixedUpdate()
