@@ -13,7 +13,7 @@ namespace UnityEngine
         private bool m_ownMaterial;
 
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-        public bool isVisible { get { return m_enabled && Physics.ActiveInHierarchy(gameObject); } }
+        public bool isVisible { get { return m_enabled && gameObject.activeInHierarchy; } }
 
         /// The renderer's own material: on first use a copy of the shared one, as in Unity.
         public Material material
@@ -113,7 +113,7 @@ namespace UnityEngine
             {
                 foreach (Camera camera in Object.FindObjectsOfType<Camera>())
                 {
-                    if (camera.enabled && camera.tag == "MainCamera" && Physics.ActiveInHierarchy(camera.gameObject))
+                    if (camera.enabled && camera.tag == "MainCamera")
                     {
                         return camera;
                     }

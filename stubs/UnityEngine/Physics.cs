@@ -15,7 +15,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
 
         /// World axis-aligned box: a unit box at the transform, scaled by its lossy scale.
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Physics.Abs(Physics.LossyScale(transform))); } }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Physics.Abs(transform.lossyScale)); } }
 
         public Rigidbody attachedRigidbody
         {
@@ -49,13 +49,13 @@ namespace UnityEngine
         public float radius { get { return m_radius; } set { m_radius = value; } }
         public Vector3 center { get; set; }
 
-        internal Vector3 worldCenter { get { return transform.position + transform.rotation * Vector3.Scale(center, Physics.LossyScale(transform)); } }
+        internal Vector3 worldCenter { get { return transform.position + transform.rotation * Vector3.Scale(center, transform.lossyScale); } }
 
         internal float worldRadius
         {
             get
             {
-                Vector3 scale = Physics.Abs(Physics.LossyScale(transform));
+                Vector3 scale = Physics.Abs(transform.lossyScale);
                 return m_radius * Math.Max(scale.x, Math.Max(scale.y, scale.z));
             }
         }
@@ -81,7 +81,7 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 scale = Physics.LossyScale(transform);
+                Vector3 scale = transform.lossyScale;
                 Quaternion rotation = transform.rotation;
                 Vector3 extents = Physics.Abs(Vector3.Scale(m_size, scale)) * 0.5f;
                 Vector3 x = Physics.Abs(rotation * new Vector3(extents.x, 0f, 0f));
@@ -148,13 +148,13 @@ namespace UnityEngine
         private static readonly int[] s_ignoredLayers = new int[32];
         private static HashSet<Contact> s_contacts = new HashSet<Contact>();
 
-        /// Enabled colliders of active objects whose shape reaches the sphere.
+        /// Enabled colliders (of active objects) whose shape reaches the sphere.
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
             List<Collider> found = new List<Collider>();
             foreach (Collider collider in Object.FindObjectsOfType<Collider>())
             {
-                if (Live(collider) && collider.OverlapsSphere(position, radius))
+                if (collider.enabled && collider.OverlapsSphere(position, radius))
                 {
                     found.Add(collider);
                 }
@@ -195,14 +195,11 @@ namespace UnityEngine
         {
             foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
             {
-                if (ActiveInHierarchy(body.gameObject))
-                {
-                    body.Step(deltaTime);
-                }
+                body.Step(deltaTime);
             }
             foreach (NavMeshAgent agent in Object.FindObjectsOfType<NavMeshAgent>())
             {
-                if (agent.enabled && ActiveInHierarchy(agent.gameObject))
+                if (agent.enabled)
                 {
                     agent.Step(deltaTime);
                 }
@@ -225,7 +222,7 @@ namespace UnityEngine
             List<Rigidbody> bodies = new List<Rigidbody>();
             foreach (Collider collider in Object.FindObjectsOfType<Collider>())
             {
-                if (Live(collider))
+                if (collider.enabled)
                 {
                     colliders.Add(collider);
                     bodies.Add(collider.attachedRigidbody);
@@ -292,33 +289,6 @@ namespace UnityEngine
                 return other.OverlapsSphere(sphere.worldCenter, sphere.worldRadius);
             }
             return a.bounds.Intersects(b.bounds);
-        }
-
-        private static bool Live(Collider collider)
-        {
-            return collider.enabled && ActiveInHierarchy(collider.gameObject);
-        }
-
-        internal static bool ActiveInHierarchy(GameObject go)
-        {
-            for (Transform t = go.transform; t != null; t = t.parent)
-            {
-                if (!t.gameObject.activeSelf)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        internal static Vector3 LossyScale(Transform transform)
-        {
-            Vector3 scale = Vector3.one;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                scale = Vector3.Scale(scale, t.localScale);
-            }
-            return scale;
         }
 
         internal static Vector3 Abs(Vector3 v)
