@@ -22,7 +22,9 @@ namespace UnityEngine
             {
                 if (!m_ownMaterial)
                 {
-                    m_sharedMaterial = m_sharedMaterial != null ? new Material(m_sharedMaterial) : new Material((Shader)null);
+                    Material instance = m_sharedMaterial != null ? new Material(m_sharedMaterial) : new Material((Shader)null);
+                    instance.name = (m_sharedMaterial != null ? m_sharedMaterial.name : "Default") + " (Instance)";
+                    m_sharedMaterial = instance;
                     m_ownMaterial = true;
                 }
                 return m_sharedMaterial;
