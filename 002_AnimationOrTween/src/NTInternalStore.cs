@@ -209,7 +209,7 @@ public class NTInternalStore : MonoGlobalSingleton<NTInternalStore> {
 				return NTPurchaseState.InternalFailure;
 			}
 	
-			Debug.Log("Internal purchase made: " + productId + " Cost: " + product.PurchaseMethod[purchaseMethodIndex].Cost + " Consumables Left: "  + currencyQuantity);
+			Debug.Log("Internal purchase made: " + productId + " Cost: " + product.PurchaseMethod[purchaseMethodIndex].Cost + " Consumables Left: "  + (currencyQuantity - product.PurchaseMethod[purchaseMethodIndex].Cost));
 		}
 
 		product.Purchase();

@@ -193,6 +193,7 @@ public class NTStats : MonoGlobalSingleton<NTStats>  {
         foreach (KeyValuePair<string, int> pair in m_extraStats) {
             EncryptedPlayerPrefs.SetInt(k_statsKey + pair.Key, 0, false);
         }
+        m_extraStats.Clear();
     }
 
     /// <summary>
