@@ -132,11 +132,16 @@ public class Danger : MonoBehaviour, IPausable
         // Don't bother doing any processing if the game is paused
         if (m_paused)
         {
-            // While paused, the deadline moves forward by each frame's time, so a pause does not
+            // While paused, the deadlines move forward by each frame's time, so a pause does not
             // use up the kill delay.
             if (m_killTimer.HasValue)
             {
                 m_killTimer += Time.deltaTime;
+            }
+
+            foreach (Target target in m_targets)
+            {
+                target.Timer += Time.deltaTime;
             }
 
             return;
