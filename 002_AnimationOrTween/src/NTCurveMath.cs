@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class NTCurveMath
@@ -28,7 +29,10 @@ public static class NTCurveMath
 			if (segments <= 0)
 				segments = 1;
 			
-			var newPoints = Interpolate.NewCatmullRom(newArray, segments, false);
+			// Interpolate runs through all four nodes: only the span from newArray[1] to newArray[2] is
+			// kept, its start point on the first span alone.
+			int skipStart = (i == nStartIndex) ? 0 : 1;
+			var newPoints = Interpolate.NewCatmullRom(newArray, segments, false).Skip(segments + skipStart).Take(segments + 1 - skipStart);
 			foreach(Vector3 newPoint in newPoints)
 			{
 				rCurvedPoints.Add(newPoint);

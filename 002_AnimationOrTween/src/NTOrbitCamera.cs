@@ -201,16 +201,14 @@ public class NTOrbitCamera : MonoBehaviour
 				{
 					if (distance > m_previousDistanceBetweenTouches)
 					{
-						// Checks the world forward axis, while Translate moves along local
-						// forward. The distance test therefore only approximates the real step.
-						if (Vector3.Distance(Target.position, transform.position + (Vector3.forward * ZoomSpeed)) > Min)
+						if (Vector3.Distance(Target.position, transform.position + (transform.forward * ZoomSpeed)) > Min)
 						{
 							transform.Translate(Vector3.forward * ZoomSpeed);
 						}
 					}
 					else if (distance < m_previousDistanceBetweenTouches)
 					{
-						if (Vector3.Distance(Target.position, transform.position - (Vector3.forward * ZoomSpeed)) < Max)
+						if (Vector3.Distance(Target.position, transform.position - (transform.forward * ZoomSpeed)) < Max)
 						{
 							transform.Translate(-(Vector3.forward * ZoomSpeed));
 						}
@@ -230,14 +228,14 @@ public class NTOrbitCamera : MonoBehaviour
 
 			if (movement > 0.01f || Input.GetKey(KeyCode.UpArrow))
 			{
-				if (Vector3.Distance(Target.position, transform.position + (Vector3.forward * ZoomSpeed)) > Min)
+				if (Vector3.Distance(Target.position, transform.position + (transform.forward * ZoomSpeed)) > Min)
 				{
 					transform.Translate(Vector3.forward * ZoomSpeed);
 				}
 			}
 			else if (movement < -0.01f || Input.GetKey(KeyCode.DownArrow))
 			{
-				if (Vector3.Distance(Target.position, transform.position - (Vector3.forward * ZoomSpeed)) < Max)
+				if (Vector3.Distance(Target.position, transform.position - (transform.forward * ZoomSpeed)) < Max)
 				{
 					transform.Translate(-(Vector3.forward * ZoomSpeed));
 				}

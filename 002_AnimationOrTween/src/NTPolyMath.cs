@@ -29,10 +29,8 @@ public static class NTPolyMath
 				p1 = newPoint;
 				p2 = oldPoint; 
 			}
-			// Coordinates are truncated to long, so the test works on whole units; fractional
-			// positions near an edge may flip.
-			if ((newPoint.x < p.x) == (p.x <= oldPoint.x) && ((long)p.z - (long)p1.z) * (long)(p2.x - p1.x) 
-				< ((long)p2.z - (long)p1.z) * (long)(p.x - p1.x)) 
+			if ((newPoint.x < p.x) == (p.x <= oldPoint.x) && (p.z - p1.z) * (p2.x - p1.x) 
+				< (p2.z - p1.z) * (p.x - p1.x)) 
 			{
 				inside = !inside; 
 			} 

@@ -89,18 +89,24 @@ public class LibraryCameraTests
     }
 
     [Fact]
-    public void OrbitZoomsWithWheelAndArrowsBetweenMinAndMax()
+    public void OrbitZoomsWithWheelAndArrowsBetweenMinAndMaxFromAnySide()
     {
         NTOrbitCamera orbit = OrbitScene(NTOrbitCamera.OrbitControl.Input, o => o.Max = 12f);
+        orbit.DragSpeed = 45f;
+        Engine.SetKey(KeyCode.LeftArrow, true);
+        Engine.Frame(FrameTime);
+        Engine.SetKey(KeyCode.LeftArrow, false);
+        Engine.Frame(FrameTime);
+        Near(new Vector3(0f, 0f, 10f), orbit.transform.position);
 
         Engine.SetAxis("Mouse ScrollWheel", 0.1f);
         Engine.Run(0.5f, FrameTime);
-        Near(new Vector3(0f, 0f, -3f), orbit.transform.position);
+        Near(new Vector3(0f, 0f, 3f), orbit.transform.position);
 
         Engine.SetAxis("Mouse ScrollWheel", 0f);
         Engine.SetKey(KeyCode.DownArrow, true);
         Engine.Run(0.5f, FrameTime);
-        Near(new Vector3(0f, 0f, -11f), orbit.transform.position);
+        Near(new Vector3(0f, 0f, 11f), orbit.transform.position);
     }
 
     [Fact]
