@@ -517,7 +517,7 @@ public class LibraryUiTests
     {
         Carousel carousel = CarouselScene(0f);
         Engine.Frame(FrameTime);
-        Transform camera = Camera.FindObjectOfType<NTOrbitCamera>().transform;
+        Transform camera = UnityEngine.Object.FindObjectOfType<NTOrbitCamera>().transform;
         Near(new Vector3(0f, 0f, -90f), camera.position);
         Near(new Vector3(0f, 1f, -60f), carousel.Items[0].transform.GetChild(0).position);
         Near(new Vector3(60f, 1f, 0f), carousel.Items[1].transform.GetChild(0).position);
@@ -548,7 +548,7 @@ public class LibraryUiTests
     {
         Carousel carousel = CarouselScene(0f);
         Engine.Frame(FrameTime);
-        Transform camera = Camera.FindObjectOfType<NTOrbitCamera>().transform;
+        Transform camera = UnityEngine.Object.FindObjectOfType<NTOrbitCamera>().transform;
 
         carousel.SnapToIndex(1);
 
