@@ -98,9 +98,13 @@ namespace UnityEngine
             return found.Length > 0 ? found[0] : null;
         }
 
+        /// The array has the requested element type, as Unity's, so callers may cast it to T[].
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Engine.FindAll(type).ToArray();
+            List<Object> found = Engine.FindAll(type);
+            Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
 
         public static T FindObjectOfType<T>() where T : Object    // generic overloads: later Unity 4.x only
