@@ -43,7 +43,7 @@ public static class Globals
         {
             ms_gameState = BuildGameState();
         }
-        return (GameObject)UnityEngine.Object.Instantiate(ms_gameState);
+        return Place(ms_gameState);
     }
 
     public static GameObject PlaceMusic()
@@ -55,7 +55,7 @@ public static class Globals
             music.MusicClip = Clip("MenuMusic");
             Engine.Asset(ms_music);
         }
-        return (GameObject)UnityEngine.Object.Instantiate(ms_music);
+        return Place(ms_music);
     }
 
     public static GameObject PlaceStats()
@@ -66,7 +66,15 @@ public static class Globals
             ms_stats.AddComponent<NTStats>();
             Engine.Asset(ms_stats);
         }
-        return (GameObject)UnityEngine.Object.Instantiate(ms_stats);
+        return Place(ms_stats);
+    }
+
+    /// A prefab placed in a scene keeps the prefab's name.
+    private static GameObject Place(GameObject prefab)
+    {
+        GameObject placed = (GameObject)UnityEngine.Object.Instantiate(prefab);
+        placed.name = prefab.name;
+        return placed;
     }
 
     public static AudioClip Clip(string name)

@@ -313,7 +313,7 @@ public class Host
         StringBuilder line = new StringBuilder();
         line.Append(' ', depth * 2).Append(go.name).Append(' ').Append(Format(go.transform.position));
         UILabel label = go.GetComponent<UILabel>();
-        if (label)
+        if (label && label.enabled)
         {
             line.Append(" \"").Append(label.text).Append('"');
         }

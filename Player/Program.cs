@@ -43,7 +43,7 @@ public static class Program
         }
         else
         {
-            host.RunLive(Console.In);
+            host.RunLive(new System.IO.StreamReader(Console.OpenStandardInput()));
         }
         host.Stop();
         PlayerPrefs.Save();
