@@ -1,11 +1,13 @@
 // The player's host: loads the first scene, runs frames and turns typed commands into the engine's input.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 public class Host
@@ -88,8 +90,8 @@ public class Host
     /// Typing at a terminal: frames run in real time while no command is waiting.
     public void RunLive(TextReader input)
     {
-        System.Collections.Concurrent.BlockingCollection<string> lines = new System.Collections.Concurrent.BlockingCollection<string>();
-        System.Threading.Thread reader = new System.Threading.Thread(() =>
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        Thread reader = new Thread(() =>
         {
             string read;
             while ((read = input.ReadLine()) != null)
