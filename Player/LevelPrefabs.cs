@@ -4,9 +4,12 @@ using UnityEngine;
 
 public static class LevelPrefabs
 {
+    /// Detection zones (the helicopter's and the enemies'): triggers that see units but not the missiles passing them.
     public const string DetectionLayer = "Ignore Raycast";
+    /// Enemy fire: the host's layer table has no layer of its own for it.
+    public const string EnemyFireLayer = "TransparentFX";
     /// Units' starting health: about ten seconds of the gun at its first level, or one missile.
-    public const int UnitHealth = 30;
+    public const int UnitHealth = 15;
 
     /// Effects shared by the units of the scene being built (set by BeginScene).
     private static GameObject ms_explosion;
@@ -20,18 +23,20 @@ public static class LevelPrefabs
     {
         int helicopter = LayerMask.NameToLayer("Helicopter");
         int projectile = LayerMask.NameToLayer("HelicopterProjectile");
-        int enemy = LayerMask.NameToLayer("Enemy");
         int detection = LayerMask.NameToLayer(DetectionLayer);
+        int enemyFire = LayerMask.NameToLayer(EnemyFireLayer);
         Physics.IgnoreLayerCollision(helicopter, projectile);
+        Physics.IgnoreLayerCollision(projectile, projectile);
         Physics.IgnoreLayerCollision(detection, projectile);
-        Physics.IgnoreLayerCollision(detection, enemy);
-        Physics.IgnoreLayerCollision(enemy, enemy);
+        Physics.IgnoreLayerCollision(detection, enemyFire);
+        Physics.IgnoreLayerCollision(enemyFire, enemyFire);
+        Physics.IgnoreLayerCollision(enemyFire, LayerMask.NameToLayer("Enemy"));
 
         ms_explosion = Effect("Explosion", 1.5f);
         ms_smoke = Effect("Smoke", 0f);
         ms_sparks = Effect("Sparks", 0.3f);
         ms_empEffect = Effect("EmpSparks", 2f).particleSystem;
-        ms_enemyMissile = Missile("EnemyMissile", Projectile.ProjectileType.Seeking, 6f, 40, 7f);
+        ms_enemyMissile = Missile("EnemyMissile", Projectile.ProjectileType.Seeking, 6f, 30, 2f);
     }
 
     public static GameObject Explosion { get { return ms_explosion; } }
@@ -143,17 +148,17 @@ public static class LevelPrefabs
         dust.AddComponent<Dust>();
 
         GameObject zone = Node("DetectionZone", root.transform, Vector3.zero);
-        zone.layer = layer;
+        zone.layer = LayerMask.NameToLayer(DetectionLayer);
         Sphere(zone, 5f, true);
         zone.AddComponent<DetectionZone>().DetectionSound = Globals.Clip("Detected");
 
         GameObject gun = Node("PrimaryWeapon", root.transform, new Vector3(0f, 0.2f, 1.3f));
         gun.layer = layer;
         ParticleSystem tracers = Particles(gun, 0.2f);
-        tracers.startSpeed = 30f;
+        tracers.startSpeed = 60f;
         ParticleWeapon primary = gun.AddComponent<ParticleWeapon>();
         primary.Range = 8f;
-        primary.ReloadTime = 0.25f;
+        primary.ReloadTime = 0.15f;
         primary.SingleShot = false;
         primary.FireAudio = Globals.Clip("MiniGun");
         primary.HitEffect = Effect("GunHit", 0.3f);
@@ -174,7 +179,7 @@ public static class LevelPrefabs
         GameObject flares = new GameObject("Flares");
         Particles(flares, 2f).playOnAwake = true;
         flares.AddComponent<ExplosionCull>();
-        Sphere(flares, 6f, true);
+        Sphere(flares, 1.5f, true);
         flares.AddComponent<Flares>();
         helicopter.FlaresEffect = Engine.Asset(flares);
         helicopter.FlaresSound = Globals.Clip("Flares");
@@ -270,9 +275,7 @@ public static class LevelPrefabs
 
     public static Destructible Building(string name, Vector3 position, string layer, int score)
     {
-        Destructible building = MakeUnit<Destructible>(name, name, position, layer, score);
-        Node("KillCameraPosition", building.transform, new Vector3(0f, 4f, -5f)).transform.rotation = Quaternion.Euler(35f, 0f, 0f);
-        return building;
+        return MakeUnit<Destructible>(name, name, position, layer, score);
     }
 
     /// A vehicle that drives the route in order (NavMeshAgent); the kinematic body lets static zones see it.
@@ -301,7 +304,7 @@ public static class LevelPrefabs
         attacker.MinAngleForAttack = 15f;
         attacker.Turret = Node("Turret", attacker.transform, new Vector3(0f, 1f, 0f)).transform;
         GameObject barrel = Node("Barrel", attacker.Turret, new Vector3(0f, 0.3f, 0.9f));
-        barrel.layer = attacker.gameObject.layer;
+        barrel.layer = LayerMask.NameToLayer(EnemyFireLayer);
         if (missiles)
         {
             ProjectileWeapon launcher = barrel.AddComponent<ProjectileWeapon>();

@@ -112,8 +112,8 @@ public static class LevelScenes
         GameObject tree = LevelPrefabs.Mesh("Tree", null, new Vector3(3f, 0f, -4f)).gameObject;
         tree.AddComponent<DownForceEffect>();
 
-        GameObject banned = LevelPrefabs.Node("BannedArea", null, new Vector3(0f, 0f, -26f));
-        LevelPrefabs.Box(banned, Vector3.zero, new Vector3(80f, 20f, 10f), true);
+        GameObject banned = LevelPrefabs.Node("BannedArea", null, new Vector3(0f, 0f, -60f));
+        LevelPrefabs.Box(banned, Vector3.zero, new Vector3(200f, 20f, 70f), true);
         banned.AddComponent<BannedArea>();
 
         End(TimeOfDayState.Day, destroy, protect);
