@@ -153,12 +153,12 @@ public class Host
                     if (command != "release")
                     {
                         Engine.SetKey(key, true);
-                        Engine.Frame(FrameTime);
+                        InputFrame();
                     }
                     if (command != "hold")
                     {
                         Engine.SetKey(key, false);
-                        Engine.Frame(FrameTime);
+                        InputFrame();
                     }
                     return true;
                 }
@@ -175,13 +175,13 @@ public class Host
                     {
                         Engine.PointerMove(new Vector2(x, y));
                     }
-                    Engine.Frame(FrameTime);
+                    InputFrame();
                     return true;
                 }
                 break;
             case "lift":
                 Engine.PointerUp();
-                Engine.Frame(FrameTime);
+                InputFrame();
                 return true;
             case "pad":
                 if (Pad(words))
@@ -191,7 +191,7 @@ public class Host
                 break;
             case "type":
                 Engine.Type(argument);
-                Engine.Frame(FrameTime);
+                InputFrame();
                 return true;
             case "show":
                 if (argument.Length == 0)
@@ -244,6 +244,13 @@ public class Host
         }
     }
 
+    /// A frame that carries an input change lasts one fixed step, so that scripts reading input edges in
+    /// FixedUpdate (InputManager, GamePad) see each edge once, as Update does.
+    private static void InputFrame()
+    {
+        Engine.Frame(Engine.FixedStep);
+    }
+
     /// A tap as NGUI's camera reports it: OnPress(true), a frame, OnPress(false) and OnClick, a frame.
     private void Click(string name)
     {
@@ -287,21 +294,21 @@ public class Host
         else if (words.Length == 2 && ms_padButtons.TryGetValue(words[1], out button))
         {
             Engine.SetButton(button, true);
-            Engine.Frame(FrameTime);
+            InputFrame();
             Engine.SetButton(button, false);
-            Engine.Frame(FrameTime);
+            InputFrame();
         }
         else if (words.Length == 2 && ms_padAxisButtons.TryGetValue(words[1], out axisButton))
         {
             Engine.SetAxis(axisButton.Key, axisButton.Value);
-            Engine.Frame(FrameTime);
+            InputFrame();
             Engine.SetAxis(axisButton.Key, 0f);
-            Engine.Frame(FrameTime);
+            InputFrame();
         }
         else if (words.Length == 3 && TryNumber(words[2], out value))
         {
             Engine.SetAxis(words[1], value);
-            Engine.Frame(FrameTime);
+            InputFrame();
         }
         else
         {
