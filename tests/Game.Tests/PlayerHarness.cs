@@ -28,8 +28,14 @@ public sealed class PlayerHarness : IDisposable
         return Output.ToString();
     }
 
+    /// The game ends: every object is destroyed, so OnDestroy releases the static events it subscribed to.
     public void Dispose()
     {
+        foreach (GameObject root in Engine.Roots)
+        {
+            UnityEngine.Object.Destroy(root);
+        }
+        Engine.Frame(Host.FrameTime);
         Host.Stop();
     }
 
