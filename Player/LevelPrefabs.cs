@@ -8,8 +8,10 @@ public static class LevelPrefabs
     public const string DetectionLayer = "Ignore Raycast";
     /// Enemy fire: the host's layer table has no layer of its own for it.
     public const string EnemyFireLayer = "TransparentFX";
-    /// Units' starting health: about ten seconds of the gun at its first level, or one missile.
+    /// Enemies' starting health: about ten seconds of the gun at its first level, or one missile.
     public const int UnitHealth = 15;
+    /// Friendlies hold out longer: they are what the player protects.
+    public const int FriendlyHealth = 50;
 
     /// Effects shared by the units of the scene being built (set by BeginScene).
     private static GameObject ms_explosion;
@@ -254,7 +256,7 @@ public static class LevelPrefabs
         go.layer = LayerMask.NameToLayer(layer);
         Box(go, new Vector3(0f, 0.5f, 0f), new Vector3(1.6f, 1.2f, 1.6f), false);
         T unit = go.AddComponent<T>();
-        unit.Health = UnitHealth;
+        unit.Health = layer == "Friendly" ? FriendlyHealth : UnitHealth;
         unit.ChallengeKey = key;
         unit.Score = score;
         unit.Model = Mesh("Model", go.transform, Vector3.zero).gameObject;
@@ -278,7 +280,8 @@ public static class LevelPrefabs
         return MakeUnit<Destructible>(name, name, position, layer, score);
     }
 
-    /// A vehicle that drives the route in order (NavMeshAgent); the kinematic body lets static zones see it.
+    /// A vehicle that drives the route in order (NavMeshAgent), pressing on when detected; the kinematic body lets
+    /// static zones see it.
     public static T Vehicle<T>(string name, string key, Vector3 position, string layer, int score, NavPoint[] route, float speed) where T : Navigable
     {
         T vehicle = MakeUnit<T>(name, key, position, layer, score);
@@ -287,6 +290,7 @@ public static class LevelPrefabs
         if (route.Length > 0)
         {
             vehicle.TypeOfNavigation = Navigable.NavigationType.Normal;
+            vehicle.TypeOfAction = Navigable.ActionType.Progress;
             vehicle.NavigationPoints = route;
             NavMeshAgent agent = vehicle.gameObject.AddComponent<NavMeshAgent>();
             agent.speed = speed;

@@ -254,7 +254,7 @@ public static class LevelScenes
 
     /// HudManager with its message, countdown, out-of-bounds and autopilot children, and the main, pause and
     /// summary panels (score, time, beacons, warning icon, flares, pause and one button per special weapon).
-    private static GameObject Hud()
+    private static void Hud()
     {
         GameObject root = LevelPrefabs.Node("HudManager", null, Vector3.zero);
         HudManager hud = root.AddComponent<HudManager>();
@@ -298,7 +298,6 @@ public static class LevelScenes
         Label("SummaryLabel", summary, "DEBRIEF");
         Button("PlayAgainButton", summary, root, "ResetGame");
         Button("MenuButton", summary, root, "ExitGame");
-        return root;
     }
 
     /// The five special weapons on the HelicopterProjectile layer (their blasts spare the helicopter); the ones that
