@@ -1,11 +1,13 @@
 // The player's host: loads the first scene, runs frames and turns typed commands into the engine's input.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 public class Host
@@ -88,8 +90,8 @@ public class Host
     /// Typing at a terminal: frames run in real time while no command is waiting.
     public void RunLive(TextReader input)
     {
-        System.Collections.Concurrent.BlockingCollection<string> lines = new System.Collections.Concurrent.BlockingCollection<string>();
-        System.Threading.Thread reader = new System.Threading.Thread(() =>
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        Thread reader = new Thread(() =>
         {
             string read;
             while ((read = input.ReadLine()) != null)
@@ -151,12 +153,12 @@ public class Host
                     if (command != "release")
                     {
                         Engine.SetKey(key, true);
-                        Engine.Frame(FrameTime);
+                        InputFrame();
                     }
                     if (command != "hold")
                     {
                         Engine.SetKey(key, false);
-                        Engine.Frame(FrameTime);
+                        InputFrame();
                     }
                     return true;
                 }
@@ -173,13 +175,13 @@ public class Host
                     {
                         Engine.PointerMove(new Vector2(x, y));
                     }
-                    Engine.Frame(FrameTime);
+                    InputFrame();
                     return true;
                 }
                 break;
             case "lift":
                 Engine.PointerUp();
-                Engine.Frame(FrameTime);
+                InputFrame();
                 return true;
             case "pad":
                 if (Pad(words))
@@ -189,7 +191,7 @@ public class Host
                 break;
             case "type":
                 Engine.Type(argument);
-                Engine.Frame(FrameTime);
+                InputFrame();
                 return true;
             case "show":
                 if (argument.Length == 0)
@@ -242,6 +244,13 @@ public class Host
         }
     }
 
+    /// A frame that carries an input change lasts one fixed step, so that scripts reading input edges in
+    /// FixedUpdate (InputManager, GamePad) see each edge once, as Update does.
+    private static void InputFrame()
+    {
+        Engine.Frame(Engine.FixedStep);
+    }
+
     /// A tap as NGUI's camera reports it: OnPress(true), a frame, OnPress(false) and OnClick, a frame.
     private void Click(string name)
     {
@@ -285,21 +294,21 @@ public class Host
         else if (words.Length == 2 && ms_padButtons.TryGetValue(words[1], out button))
         {
             Engine.SetButton(button, true);
-            Engine.Frame(FrameTime);
+            InputFrame();
             Engine.SetButton(button, false);
-            Engine.Frame(FrameTime);
+            InputFrame();
         }
         else if (words.Length == 2 && ms_padAxisButtons.TryGetValue(words[1], out axisButton))
         {
             Engine.SetAxis(axisButton.Key, axisButton.Value);
-            Engine.Frame(FrameTime);
+            InputFrame();
             Engine.SetAxis(axisButton.Key, 0f);
-            Engine.Frame(FrameTime);
+            InputFrame();
         }
         else if (words.Length == 3 && TryNumber(words[2], out value))
         {
             Engine.SetAxis(words[1], value);
-            Engine.Frame(FrameTime);
+            InputFrame();
         }
         else
         {
@@ -313,7 +322,7 @@ public class Host
         StringBuilder line = new StringBuilder();
         line.Append(' ', depth * 2).Append(go.name).Append(' ').Append(Format(go.transform.position));
         UILabel label = go.GetComponent<UILabel>();
-        if (label)
+        if (label && label.enabled)
         {
             line.Append(" \"").Append(label.text).Append('"');
         }
