@@ -341,7 +341,8 @@ public static class LevelScenes
         LevelPrefabs.Mesh("ReaperAim", reaper.transform, Vector3.zero);
     }
 
-    /// SpecialWeaponNames[index] with index + 1 kills to unlock it.
+    /// SpecialWeaponNames[index] with index + 1 kills to unlock it; a weapon aimed from the satellite has a header
+    /// "<name>Header" on the satellite's HUD, hidden until it is launched.
     private static T Special<T>(int index, Vector3 position, Camera weaponCamera) where T : SpecialWeapon
     {
         string name = SpecialWeaponNames[index];
@@ -353,6 +354,13 @@ public static class LevelScenes
         weapon.IconName = name;
         weapon.StartAudio = Globals.Clip(name + "Online");
         weapon.ReadyAudio = Globals.Clip(name + "Ready");
+        if (weaponCamera)
+        {
+            weapon.Header = LevelPrefabs.Node(name + "Header", weaponCamera.transform.parent.Find("SatelliteHUD"), Vector3.zero);
+            weapon.Header.AddComponent<UISprite>().spriteName = name + "Header";
+            weapon.Header.AddComponent<TweenTransform>().enabled = false;
+            weapon.Header.SetActive(false);
+        }
         return weapon;
     }
 

@@ -1105,6 +1105,7 @@ public class GameplayManager : MonoBehaviour {
     }
 
     private void SwitchOffKillCamera() {
+        m_killCameraTimer = null;
         m_allowedInput = true;
         EndSlowMo();
 

@@ -53,8 +53,8 @@ public class Reaper : SpecialWeapon
     private DetectionZone m_detectionZone = null;
     private Transform m_reaperAim;
     /// <summary>
-    /// Reset sets this to float.MinValue; the value is written and shifted on pause but is not read
-    /// in the shown code.
+    /// Reset sets this to float.MinValue; a strike waits until Time.time passes it, and it is
+    /// shifted on pause.
     /// </summary>
     private float m_reloadtimer = float.MinValue;
     private Vector3? m_randomOffset;
