@@ -10,6 +10,8 @@ public sealed class PlayerHarness : IDisposable
     public readonly StringWriter Output = new StringWriter();
     /// Errors and exceptions logged while the harness runs.
     public readonly List<string> Errors = new List<string>();
+    /// Every message logged while the harness runs.
+    public readonly List<string> Logs = new List<string>();
     public readonly Host Host;
 
     public PlayerHarness(string scene, bool debugBuild = false)
@@ -41,6 +43,7 @@ public sealed class PlayerHarness : IDisposable
 
     private void LogEvent(string condition, string stackTrace, LogType type)
     {
+        Logs.Add(condition);
         if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
         {
             Errors.Add(condition + Environment.NewLine + stackTrace);
