@@ -360,9 +360,11 @@ namespace UnityEngine
             get { return m_hasPath && !m_stopped && remainingDistance > 1e-5f && !(remainingDistance < stoppingDistance); }
         }
 
-        /// A new destination also ends a Stop.
+        /// A new destination also ends a Stop. The navmesh is the flat ground the agent stands on: a point
+        /// above it (a helicopter chased) is taken at the agent's height.
         public bool SetDestination(Vector3 target)
         {
+            target.y = transform.position.y;
             m_destination = target;
             m_hasPath = true;
             m_stopped = false;
