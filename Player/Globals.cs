@@ -161,7 +161,7 @@ public static class Globals
         details.Redeemable = redeemable;
         details.UnitType = Unit.ActiveHelicopter;
         details.MaxSpeed = maxSpeed;
-        details.Acceleration = new float[] { 2f, 2.5f, 3f, 3.5f };
+        details.Acceleration = new float[] { 300f, 350f, 400f, 450f };
         details.Strength = new float[] { 1f, 0.85f, 0.7f, 0.55f };
         details.MiniGunDamage = new int[] { 1, 2, 3, 4 };
         details.MiniGunAccuracy = new float[] { 0.6f, 0.7f, 0.8f, 0.9f };
