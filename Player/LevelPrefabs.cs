@@ -33,6 +33,7 @@ public static class LevelPrefabs
         Physics.IgnoreLayerCollision(detection, enemyFire);
         Physics.IgnoreLayerCollision(enemyFire, enemyFire);
         Physics.IgnoreLayerCollision(enemyFire, LayerMask.NameToLayer("Enemy"));
+        Physics.IgnoreLayerCollision(enemyFire, projectile);
 
         ms_explosion = Effect("Explosion", 1.5f);
         ms_smoke = Effect("Smoke", 0f);
@@ -133,7 +134,8 @@ public static class LevelPrefabs
         GameObject root = new GameObject(name);
         root.layer = layer;
         Box(root, new Vector3(0f, 0.4f, 0f), new Vector3(1.2f, 0.8f, 2.4f), true);
-        Body(root, true);
+        // A helicopter's mass: a missile's push (Helicopter.OnTriggerEnter) nudges it instead of flinging it away.
+        Body(root, true).mass = 100f;
         Helicopter helicopter = root.AddComponent<Helicopter>();
         helicopter.FlyingStatus = FlyingState.Landed;
         helicopter.CanStrafe = true;
