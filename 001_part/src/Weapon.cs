@@ -119,6 +119,7 @@ public abstract class Weapon : MonoBehaviour, IPausable
 
     public void Fire(Vector3 targetPosition)
     {
+        m_target = null;
         m_targetPosition = targetPosition;
         transform.LookAt(m_targetPosition.Value);
 
