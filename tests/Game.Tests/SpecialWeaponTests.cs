@@ -32,6 +32,20 @@ public class SpecialWeaponTests
         return "touch " + (int)screen.x + " " + (int)screen.y + "\nlift\n";
     }
 
+    /// Holds the pointer on the ground point until the helicopter is within reach of it, then lets it glide to a stop.
+    private static void FlyTo(PlayerHarness player, Vector3 ground, float reach)
+    {
+        Transform helicopter = UnityEngine.Object.FindObjectOfType<Helicopter>().transform;
+        string press = "touch ";
+        for (int frame = 0; frame < 600 && Vector3.Distance(new Vector3(helicopter.position.x, 0f, helicopter.position.z), ground) > reach; ++frame)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(ground);
+            player.Do(press + (int)screen.x + " " + (int)screen.y + "\nwait 0.03");
+            press = "drag ";
+        }
+        player.Do("lift\nwait 2");
+    }
+
     private static T Find<T>(string name) where T : Component
     {
         return GameObject.Find(name).GetComponent<T>();
@@ -202,6 +216,37 @@ public class SpecialWeaponTests
             Assert.Equal(LevelPrefabs.FriendlyHealth, Find<Destructible>("Depot").Health);
             Assert.False(warthog.IsRunning());
             Assert.Equal("Main Camera", Camera.main.name);
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void TheReaperStrikesTheEnemiesInTheHelicoptersZoneOneAfterAnotherReloadTimeApart()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = Level())
+        {
+            Reaper reaper = UnityEngine.Object.FindObjectOfType<Reaper>();
+            FlyTo(player, new Vector3(2f, 0f, 20.5f), 9f);
+            Bounds zone = UnityEngine.Object.FindObjectOfType<Helicopter>().transform.Find("DetectionZone").GetComponent<Collider>().bounds;
+            Assert.True(zone.Contains(Find<Destructible>("AntiAircraftGun").TargetPosition) && zone.Contains(Find<Destructible>("MissileLauncher").TargetPosition), zone.ToString());
+            List<float> strikes = new List<float>();
+            Action<Destructible, Unit, WeaponType, bool> record = (destructible, unit, weapon, empd) => strikes.Add(unit == Unit.Reaper ? Time.time : -1f);
+            Destructible.OnDestructibleDestroyed += record;
+            try
+            {
+                player.Do(Kills(5) + "click SpecialButton_Reaper\nwait 1");
+                Assert.True(Camera.main.GetComponent<Vision>().enabled);
+                player.Do("wait " + reaper.Period);
+            }
+            finally
+            {
+                Destructible.OnDestructibleDestroyed -= record;
+            }
+
+            Assert.Equal(2, strikes.Count);
+            Assert.InRange(strikes[1] - strikes[0], reaper.ReloadTime, reaper.ReloadTime + 0.5f);
+            Assert.False(Camera.main.GetComponent<Vision>().enabled);
             Assert.Empty(player.Errors);
         }
     }
