@@ -40,6 +40,14 @@ namespace UnityEngine
         /// layer name and in-memory pref; time back to 0. Tests call it first.
         public static void Reset()
         {
+            // The old world ends as a player's does: OnDisable/OnDestroy release what the scripts subscribed to.
+            foreach (GameObject go in s_objects.ToArray())
+            {
+                if (!go.m_destroyed && (object)go.transform.m_parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
             foreach (GameObject go in s_objects)
             {
                 go.m_destroyed = true;
