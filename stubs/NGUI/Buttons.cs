@@ -64,6 +64,19 @@ public class UIButtonColor : MonoBehaviour
         }
     }
 
+    /// A disabled button stops its colour tween, so a colour set after disabling it stays.
+    protected virtual void OnDisable()
+    {
+        if (mStarted && tweenTarget != null)
+        {
+            TweenColor tween = tweenTarget.GetComponent<TweenColor>();
+            if (tween != null)
+            {
+                tween.enabled = false;
+            }
+        }
+    }
+
     public virtual void OnHover(bool isOver)
     {
         if (enabled)
