@@ -53,6 +53,8 @@ public static class Globals
             ms_music = new GameObject("NTMusic");
             NTMusic music = ms_music.AddComponent<NTMusic>();
             music.MusicClip = Clip("MenuMusic");
+            // NGUI keeps its sound volume (the menus' SFX setting) under "Sound", NTMusic's default: the music needs its own name.
+            music.VolumePrefName = "Music";
             Engine.Asset(ms_music);
         }
         return Place(ms_music);

@@ -106,8 +106,8 @@ public class LoadingManager : MonoBehaviour
 
         if (_mMusicAudioSource && !NTMusic.Instance.IsPlaying)
         {
-            float audioVolume = PlayerPrefs.GetFloat("Sound", 1.0f);
-            // Music volume is the lower of the saved "Sound" setting and InGameMusicVolume, e.g.
+            float audioVolume = PlayerPrefs.GetFloat(NTMusic.Instance.VolumePrefName, 1.0f);
+            // Music volume is the lower of the saved music setting and InGameMusicVolume, e.g.
             // 0.5 and 0.8 give 0.5.
             _mMusicAudioSource.volume = audioVolume < InGameMusicVolume ? audioVolume : InGameMusicVolume;
             _mMusicAudioSource.Play();
