@@ -877,9 +877,10 @@ public class GameplayManager : MonoBehaviour {
 
     /// <summary>
     /// Player input is switched off before launch. It comes back 0.5 s after the weapon finishes or
-    /// the player exits it.
+    /// the player exits it; until then a press (the pad's A aims the running weapon) launches nothing.
     /// </summary>
     public static void FireSpecialWeapon(string name) {
+        if (!ms_gameplayManger.m_allowedInput) { return; }
         ms_gameplayManger.m_allowedInput = false;
 
         if (ms_gameplayManger.m_specialWeaponsReference.ContainsKey(name)) {

@@ -94,13 +94,14 @@ public class PredatorMissile : SpecialWeapon
                 GameplayManager.Explosion(transform.position, Radius, Damage, Unit.PredatorMissile, WeaponType.Projectile, gameObject.layer);
 
                 // Reset clears m_fired and the ground point and destroys the effects, so it runs
-                // before OnFinished is raised.
+                // before OnFinished is raised; the cursor (now null) is not redrawn after it.
                 Reset();
 
                 if (OnFinished != null)
                 {
                     OnFinished();
                 }
+                return;
             }
             else if (m_groundPosition != null)
             {
