@@ -13,7 +13,7 @@ namespace UnityEngine
         private bool m_ownMaterial;
 
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-        public bool isVisible { get { return m_enabled && Physics.ActiveInHierarchy(gameObject); } }
+        public bool isVisible { get { return m_enabled && gameObject.activeInHierarchy; } }
 
         /// The renderer's own material: on first use a copy of the shared one, as in Unity.
         public Material material
@@ -22,7 +22,9 @@ namespace UnityEngine
             {
                 if (!m_ownMaterial)
                 {
-                    m_sharedMaterial = m_sharedMaterial != null ? new Material(m_sharedMaterial) : new Material((Shader)null);
+                    Material instance = m_sharedMaterial != null ? new Material(m_sharedMaterial) : new Material((Shader)null);
+                    instance.name = (m_sharedMaterial != null ? m_sharedMaterial.name : "Default") + " (Instance)";
+                    m_sharedMaterial = instance;
                     m_ownMaterial = true;
                 }
                 return m_sharedMaterial;
@@ -113,7 +115,7 @@ namespace UnityEngine
             {
                 foreach (Camera camera in Object.FindObjectsOfType<Camera>())
                 {
-                    if (camera.enabled && camera.tag == "MainCamera" && Physics.ActiveInHierarchy(camera.gameObject))
+                    if (camera.enabled && camera.tag == "MainCamera")
                     {
                         return camera;
                     }
