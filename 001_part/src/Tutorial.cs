@@ -96,6 +96,8 @@ public class Tutorial : MonoBehaviour, IPausable
     {
         transform.position = m_originalPosition;
         m_playing = false;
+        IsRunning = false;
+        Close();
         m_slowMoTimer = null;
         m_durationTimer = null;
         if (PlayOnAwake)

@@ -166,4 +166,19 @@ public class TutorialTests
             Assert.Empty(player.Errors);
         }
     }
+
+    [Fact]
+    public void RestartHidesTheRunningTutorial()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Tutorial))
+        {
+            player.Do("touch 640 360\nlift\nwait 0.5\nclick PauseButton\nclick RestartButton");
+
+            Assert.False(Find<InputTutorial>("FlyTutorial").IsRunning);
+            Assert.False(Find<UILabel>("FlyHint").enabled);
+            Assert.Null(GameObject.Find("FlyHere"));
+            Assert.Empty(player.Errors);
+        }
+    }
 }
