@@ -52,6 +52,7 @@ public static class LevelScenes
         marker.AddComponent<AimingTutor>();
         InputTutorial fly = LevelPrefabs.Node("FlyTutorial", null, Vector3.zero).AddComponent<InputTutorial>();
         fly.TypeOfInput = InputType.Held;
+        fly.StartDelay = 0.5f;
         fly.PlayOnAwake = false;
         fly.Loop = false;
         fly.GameElements = new GameObject[] { marker };
@@ -63,6 +64,7 @@ public static class LevelScenes
         aim.PlayOnAwake = false;
         aim.Loop = false;
         aim.SlowMotion = true;
+        aim.UseAimHelper = false;
         aim.GameElements = new GameObject[0];
         aim.UIElements = new UIWidget[] { Label("TargetHint", hints, "HOLD ON THE TARGET TO FIRE, TAP IT FOR A MISSILE") };
 

@@ -83,15 +83,18 @@ public class TutorialTests
             Assert.True(GameplayManager.IsTutorial);
             player.Do("touch 640 360\nlift\nwait 0.5");
             Assert.True(Camera.main.GetComponent<GlowEffect>().enabled);
+            Assert.False(Find<UILabel>("FlyHint").enabled);
+            player.Do("wait 0.5");
+            Assert.True(Find<UILabel>("FlyHint").enabled);
 
             AimPointHelper aim = Find<AimPointHelper>("AimPoint");
             Renderer circle = Find<MeshRenderer>("AimingCircle");
-            player.Do("touch " + OnScreen("FlyHere") + "\nwait 60");
+            player.Do("touch " + OnScreen("FlyHere") + "\nwait 1");
             Assert.Same(aim.MovingMaterial, circle.sharedMaterial);
+            player.Do("wait 60\nlift");
             Assert.True(Find<TargetTutorial>("TrainingTarget").IsRunning);
-            player.Do("lift");
-            Assert.Same(aim.NotTouchingMaterial, circle.sharedMaterial);
-            Assert.True(aim.NotTouchingEffect.isPlaying);
+            Assert.NotSame(aim.NotTouchingMaterial, circle.sharedMaterial);
+            Assert.False(aim.NotTouchingEffect.isPlaying);
             player.Do("touch " + OnScreen("TrainingTarget") + "\nlift\nwait 3");
             player.Do("click AutoPilotButton\nwait 30");
 
@@ -116,7 +119,7 @@ public class TutorialTests
             {
                 InputTutorial tutorial = Find<InputTutorial>("FlyTutorial");
                 tutorial.TypeOfInput = kinds[kind];
-                player.Do("touch 640 360\nlift\nwait 0.5");
+                player.Do("touch 640 360\nlift\nwait 1");
                 for (int input = 0; input < kind; ++input)
                 {
                     player.Do(inputs[input]);
@@ -143,7 +146,7 @@ public class TutorialTests
         {
             Destructible target = Find<Destructible>("TrainingTarget");
             TargetTutorial tutorial = target.GetComponent<TargetTutorial>();
-            player.Do("touch 640 360\nlift\nwait 0.5\ntouch 640 500\nwait 0.5\nlift");
+            player.Do("touch 640 360\nlift\nwait 1\ntouch 640 500\nwait 0.5\nlift");
             Assert.True(Find<Mission>("LearnToFly").WasSuccessful);
             Assert.False(tutorial.IsRunning);
 
@@ -173,7 +176,7 @@ public class TutorialTests
         Engine.Reset();
         using (PlayerHarness player = new PlayerHarness(LevelScenes.Tutorial))
         {
-            player.Do("touch 640 360\nlift\nwait 0.5\nclick PauseButton\nclick RestartButton");
+            player.Do("touch 640 360\nlift\nwait 1\nclick PauseButton\nclick RestartButton");
 
             Assert.False(Find<InputTutorial>("FlyTutorial").IsRunning);
             Assert.False(Find<UILabel>("FlyHint").enabled);
