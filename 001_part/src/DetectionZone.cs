@@ -99,9 +99,8 @@ public class DetectionZone : MonoBehaviour
 		Navigable navigable = otherCollider.GetComponent<Navigable>();
 		if (navigable && navigable.Damagable)
 		{
-			// On exit the first argument reuses the target test rather than m_isHelicopter, and
-			// the second is false.
-			navigable.Detected(GameplayManager.IsValidTarget(m_parent.Layer, navigable.Layer) == false, false, true);
+			// The same detector as on enter, now losing the unit.
+			navigable.Detected(m_isHelicopter, GameplayManager.IsValidTarget(m_parent.Layer, navigable.Layer) == false, false);
 		}
 	}
 }
