@@ -172,6 +172,7 @@ public class GameplayManager : MonoBehaviour {
         ms_gameplayManger = this;
 
         SlowMotionFactor = null;
+        Projectile.SlowAll(1f);
 
         // Tutorial mode is decided only by the scene name starting with "Tutorial".
         IsTutorial = Application.loadedLevelName.StartsWith("Tutorial");
