@@ -125,6 +125,25 @@ public class GameplayTests
     }
 
     [Fact]
+    public void MissilesFlyAtFullSpeedAfterLeavingALevelDuringItsKillCamera()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            player.Do(Begin);
+            GameObject.Find("Bunker").GetComponent<Destructible>().Hit(100, Unit.ActiveHelicopter, WeaponType.Projectile);
+            player.Do("key Escape\nwait 1\nclick MissionScreenButton\nwait 1\nclick 01Mission01Button\nwait 6\n" + Begin + FlyNorth + "touch 640 500\nlift\nwait 0.4");
+            Projectile missile = UnityEngine.Object.FindObjectOfType<Projectile>();
+            Vector3 start = missile.transform.position;
+
+            player.Do("wait 0.2");
+
+            Assert.True(Vector3.Distance(start, missile.transform.position) > missile.Speed * 0.15f, missile.transform.position.ToString());
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
     public void HoldingOverAnEnemyLocksTheGunOnIt()
     {
         Engine.Reset();
