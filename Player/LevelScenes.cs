@@ -52,6 +52,7 @@ public static class LevelScenes
         marker.AddComponent<AimingTutor>();
         InputTutorial fly = LevelPrefabs.Node("FlyTutorial", null, Vector3.zero).AddComponent<InputTutorial>();
         fly.TypeOfInput = InputType.Held;
+        fly.StartDelay = 0.5f;
         fly.PlayOnAwake = false;
         fly.Loop = false;
         fly.GameElements = new GameObject[] { marker };
@@ -63,6 +64,7 @@ public static class LevelScenes
         aim.PlayOnAwake = false;
         aim.Loop = false;
         aim.SlowMotion = true;
+        aim.UseAimHelper = false;
         aim.GameElements = new GameObject[0];
         aim.UIElements = new UIWidget[] { Label("TargetHint", hints, "HOLD ON THE TARGET TO FIRE, TAP IT FOR A MISSILE") };
 
@@ -341,7 +343,8 @@ public static class LevelScenes
         LevelPrefabs.Mesh("ReaperAim", reaper.transform, Vector3.zero);
     }
 
-    /// SpecialWeaponNames[index] with index + 1 kills to unlock it.
+    /// SpecialWeaponNames[index] with index + 1 kills to unlock it; a weapon aimed from the satellite has a header
+    /// "<name>Header" on the satellite's HUD, hidden until it is launched.
     private static T Special<T>(int index, Vector3 position, Camera weaponCamera) where T : SpecialWeapon
     {
         string name = SpecialWeaponNames[index];
@@ -353,6 +356,13 @@ public static class LevelScenes
         weapon.IconName = name;
         weapon.StartAudio = Globals.Clip(name + "Online");
         weapon.ReadyAudio = Globals.Clip(name + "Ready");
+        if (weaponCamera)
+        {
+            weapon.Header = LevelPrefabs.Node(name + "Header", weaponCamera.transform.parent.Find("SatelliteHUD"), Vector3.zero);
+            weapon.Header.AddComponent<UISprite>().spriteName = name + "Header";
+            weapon.Header.AddComponent<TweenTransform>().enabled = false;
+            weapon.Header.SetActive(false);
+        }
         return weapon;
     }
 
