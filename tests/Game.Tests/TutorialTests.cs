@@ -91,7 +91,7 @@ public class TutorialTests
             Renderer circle = Find<MeshRenderer>("AimingCircle");
             player.Do("touch " + OnScreen("FlyHere") + "\nwait 1");
             Assert.Same(aim.MovingMaterial, circle.sharedMaterial);
-            player.Do("wait 60\nlift");
+            player.Do("wait 2.5\nlift\nwait 2");
             Assert.True(Find<TargetTutorial>("TrainingTarget").IsRunning);
             Assert.NotSame(aim.NotTouchingMaterial, circle.sharedMaterial);
             Assert.False(aim.NotTouchingEffect.isPlaying);
