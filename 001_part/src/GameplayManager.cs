@@ -507,11 +507,12 @@ public class GameplayManager : MonoBehaviour {
         }
 
         // Deadlines are stored as absolute Time.time values, so while paused or after game over
-        // the game and kill camera deadlines are pushed forward by each frame's delta. Remaining
-        // time therefore stays the same until play resumes.
+        // the game, kill camera and banned area deadlines are pushed forward by each frame's delta.
+        // Remaining time therefore stays the same until play resumes.
         if (Status == GameStatus.GameOver || m_paused) {
             if (m_gameTimer.HasValue) { m_gameTimer += Time.deltaTime; }
             if (m_killCameraTimer.HasValue) { m_killCameraTimer += Time.deltaTime; }
+            if (m_bannedAreaTimer.HasValue) { m_bannedAreaTimer += Time.deltaTime; }
             return;
         }
 
