@@ -73,7 +73,7 @@ public class FlightBeacon : MonoBehaviour
 
 	private void Collected()
 	{
-		// The sound plays only on the first pass, but OnCollected fires on every entry.
+		// Only the first pass collects: OnTriggerEnter skips collected beacons.
 		if (m_hitAudio && Status == BeaconStatus.Available)
 		{
 			m_hitAudio.Play();
@@ -97,7 +97,7 @@ public class FlightBeacon : MonoBehaviour
 	void OnTriggerEnter(Collider otherCollider)
 	{
 		// Comparing an int to the cached nullable is false until some beacon's Start has run.
-		if (otherCollider.gameObject.layer == ms_helicopterLayer)
+		if (otherCollider.gameObject.layer == ms_helicopterLayer && Status == BeaconStatus.Available)
 		{
 			Collected();
 		}

@@ -138,7 +138,7 @@ public class HudManager : MonoBehaviour, IPausable
         Reaper.OnStopWeaponShader += ReaperWeaponFinishedEvent;
 		RadioTransmission.OnDestroyed += RadioTransmissionDestroyedEvent;
         IntelMarker.OnPickup += IntelMarkerPickupEvent;
-        FlightBeacon.OnCollected += OnFlightBeaconCollectedEvent;
+        Mission.OnBeaconCollected += OnFlightBeaconCollectedEvent;
 
         m_mainCamera = Camera.main;
         m_mainCameraVision = m_mainCamera.GetComponent<Vision>();
@@ -396,7 +396,7 @@ public class HudManager : MonoBehaviour, IPausable
         Reaper.OnStopWeaponShader -= ReaperWeaponFinishedEvent;
 		RadioTransmission.OnDestroyed -= RadioTransmissionDestroyedEvent;
 		IntelMarker.OnPickup -= IntelMarkerPickupEvent;
-        FlightBeacon.OnCollected -= OnFlightBeaconCollectedEvent;
+        Mission.OnBeaconCollected -= OnFlightBeaconCollectedEvent;
 
         GamePad.OnAlt0 -= Alt0Event;
         GamePad.OnAlt1 -= Alt1Event;
@@ -906,7 +906,7 @@ public class HudManager : MonoBehaviour, IPausable
         PlayMissionMessage(IntelMessageTitle, IntelMessageDescription);
     }
 
-    void OnFlightBeaconCollectedEvent(FlightBeacon beacon)
+    void OnFlightBeaconCollectedEvent(int collected, int total)
     {
         UpdateBeaconDisplay();
     }

@@ -368,9 +368,13 @@ using System;
 		}
 		
 		private void FlightBeaconCollectedEvent(FlightBeacon beacon) {
-			// Counted before the outcome check, so beacons picked up after the mission ends still
-			// raise the count.
+			// Only this mission's beacons count. Counted before the outcome check, so beacons picked
+			// up after the mission ends still raise the count.
+			if (Array.IndexOf(Beacons, beacon) < 0)
+				return;
 			++BeaconsCollected;
+			if (OnBeaconCollected != null)
+				OnBeaconCollected(BeaconsCollected, Beacons.Length);
 			
 			if (WasSuccessful != null)
 				return;
