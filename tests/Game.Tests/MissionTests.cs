@@ -213,7 +213,7 @@ public class MissionTests
             player.Do("wait 30");
             Assert.Null(manager.Missions[1].WasSuccessful);
 
-            player.Do("wait 15");
+            player.Do("wait 25");
 
             Assert.Equal(Destructible.State.Destroyed, manager.Missions[1].Targets[0].Status);
             Assert.False(manager.Missions[1].WasSuccessful);
