@@ -357,6 +357,12 @@ namespace UnityEngine
             Input.FeedPointerUp();
         }
 
+        /// A second finger beside the pointer's touch (a pinch): placed or moved at a position, lifted with null.
+        public static void SecondFinger(Vector2? position)
+        {
+            Input.FeedSecondFinger(position);
+        }
+
         public static void SetJoysticks(params string[] names)
         {
             Input.s_joysticks = (string[])names.Clone();

@@ -105,6 +105,9 @@ namespace UnityEngine
         static bool s_pointerHeld, s_pointerDownEdge, s_pointerUpEdge, s_touching;
         static Vector2 s_pointer;
         static Touch s_touch;
+        // A second finger, for pinches: placed or lifted by the host, seen as touch 1 while the pointer is down.
+        static Vector2? s_secondFinger;
+        static Touch s_secondTouch;
         static List<Event> s_events = new List<Event>();
 
         internal static void Clear()
@@ -123,7 +126,19 @@ namespace UnityEngine
             s_pendingPointer.Clear();
             s_pointerHeld = s_pointerDownEdge = s_pointerUpEdge = s_touching = false;
             s_pointer = Vector2.zero;
+            s_secondFinger = null;
             s_events.Clear();
+        }
+
+        internal static void FeedSecondFinger(Vector2? position)
+        {
+            s_secondTouch.m_deltaPosition = s_secondFinger.HasValue && position.HasValue ? position.Value - s_secondFinger.Value : Vector2.zero;
+            s_secondTouch.m_phase = !position.HasValue ? TouchPhase.Ended : (s_secondFinger.HasValue ? TouchPhase.Moved : TouchPhase.Began);
+            s_secondFinger = position;
+            if (position.HasValue)
+            {
+                s_secondTouch.m_position = position.Value;
+            }
         }
 
         internal static void FeedKey(KeyCode key, bool down)
@@ -248,17 +263,20 @@ namespace UnityEngine
         }
 
         public static Vector3 mousePosition { get { return new Vector3(s_pointer.x, s_pointer.y, 0f); } }
-        public static int touchCount { get { return s_touching ? 1 : 0; } }
-        public static Touch[] touches { get { return s_touching ? new Touch[] { s_touch } : new Touch[0]; } }
+        public static int touchCount { get { return s_touching ? (s_secondFinger.HasValue ? 2 : 1) : 0; } }
+        public static Touch[] touches
+        {
+            get { return s_touching ? (s_secondFinger.HasValue ? new Touch[] { s_touch, s_secondTouch } : new Touch[] { s_touch }) : new Touch[0]; }
+        }
         public static string inputString { get { return s_text; } }
 
         public static Touch GetTouch(int index)
         {
-            if (!s_touching || index != 0)
+            if (index < 0 || index >= touchCount)
             {
                 throw new ArgumentException("Index out of bounds.");
             }
-            return s_touch;
+            return index == 0 ? s_touch : s_secondTouch;
         }
 
         public static float GetAxis(string axisName)

@@ -107,6 +107,18 @@ public class LibraryCameraTests
         Engine.SetKey(KeyCode.DownArrow, true);
         Engine.Run(0.5f, FrameTime);
         Near(new Vector3(0f, 0f, 11f), orbit.transform.position);
+
+        // A pinch: fingers apart step the camera in, together step it back out.
+        Engine.SetKey(KeyCode.DownArrow, false);
+        Engine.PointerDown(new Vector2(400f, 400f));
+        Engine.SecondFinger(new Vector2(600f, 400f));
+        Engine.Frame(FrameTime);
+        Engine.SecondFinger(new Vector2(700f, 400f));
+        Engine.Frame(FrameTime);
+        Assert.Equal(10f, orbit.transform.position.magnitude, 3);
+        Engine.SecondFinger(new Vector2(450f, 400f));
+        Engine.Frame(FrameTime);
+        Assert.Equal(11f, orbit.transform.position.magnitude, 3);
     }
 
     [Fact]
