@@ -327,6 +327,12 @@ namespace UnityEngine
         }
 
         /// Wakes the system on first use and ends a finished play that does not loop.
+        /// Engine side: the object woke, so a play-on-awake system or source starts now.
+        internal void Wake()
+        {
+            Refresh();
+        }
+
         private void Refresh()
         {
             if (!m_awake)
@@ -428,6 +434,12 @@ namespace UnityEngine
             m_playing = clip != null;
             m_paused = false;
             m_playStart = Time.time;
+        }
+
+        /// Engine side: the object woke, so a play-on-awake system or source starts now.
+        internal void Wake()
+        {
+            Refresh();
         }
 
         private void Refresh()

@@ -544,6 +544,14 @@ namespace UnityEngine
                 {
                     WakeBehaviour(behaviour);
                 }
+                else if (component is ParticleSystem)
+                {
+                    ((ParticleSystem)component).Wake();
+                }
+                else if (component is AudioSource)
+                {
+                    ((AudioSource)component).Wake();
+                }
             }
         }
 
