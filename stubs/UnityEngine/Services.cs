@@ -105,8 +105,10 @@ namespace UnityEngine
         static bool s_pointerHeld, s_pointerDownEdge, s_pointerUpEdge, s_touching;
         static Vector2 s_pointer;
         static Touch s_touch;
-        // A second finger, for pinches: placed or lifted by the host, seen as touch 1 while the pointer is down.
-        static Vector2? s_secondFinger;
+        // A second finger, for pinches: placed, moved or lifted by the host, taken in at the next frame and
+        // seen as touch 1 while the pointer is down.
+        static Vector2? s_secondFinger, s_pendingSecondFinger;
+        static bool s_secondFingerFed;
         static Touch s_secondTouch;
         static List<Event> s_events = new List<Event>();
 
@@ -126,19 +128,15 @@ namespace UnityEngine
             s_pendingPointer.Clear();
             s_pointerHeld = s_pointerDownEdge = s_pointerUpEdge = s_touching = false;
             s_pointer = Vector2.zero;
-            s_secondFinger = null;
+            s_secondFinger = s_pendingSecondFinger = null;
+            s_secondFingerFed = false;
             s_events.Clear();
         }
 
         internal static void FeedSecondFinger(Vector2? position)
         {
-            s_secondTouch.m_deltaPosition = s_secondFinger.HasValue && position.HasValue ? position.Value - s_secondFinger.Value : Vector2.zero;
-            s_secondTouch.m_phase = !position.HasValue ? TouchPhase.Ended : (s_secondFinger.HasValue ? TouchPhase.Moved : TouchPhase.Began);
-            s_secondFinger = position;
-            if (position.HasValue)
-            {
-                s_secondTouch.m_position = position.Value;
-            }
+            s_pendingSecondFinger = position;
+            s_secondFingerFed = true;
         }
 
         internal static void FeedKey(KeyCode key, bool down)
@@ -215,6 +213,20 @@ namespace UnityEngine
                 }
             }
             s_touch.m_position = s_pointer;
+
+            s_secondTouch.m_phase = TouchPhase.Stationary;
+            s_secondTouch.m_deltaPosition = Vector2.zero;
+            if (s_secondFingerFed)
+            {
+                if (s_pendingSecondFinger.HasValue)
+                {
+                    s_secondTouch.m_phase = s_secondFinger.HasValue ? TouchPhase.Moved : TouchPhase.Began;
+                    s_secondTouch.m_deltaPosition = s_secondFinger.HasValue ? s_pendingSecondFinger.Value - s_secondFinger.Value : Vector2.zero;
+                    s_secondTouch.m_position = s_pendingSecondFinger.Value;
+                }
+                s_secondFinger = s_pendingSecondFinger;
+                s_secondFingerFed = false;
+            }
         }
 
         static void TakeChanges<T>(List<KeyValuePair<T, bool>> pending, HashSet<T> held, HashSet<T> down, HashSet<T> up)
