@@ -10,15 +10,6 @@ public class LibraryComponentTests
         Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + " but was " + actual);
     }
 
-    static T Build<T>(string scene, Func<T> build)
-    {
-        Engine.Reset();
-        T built = default(T);
-        Engine.RegisterScene(scene, () => built = build());
-        Engine.LoadScene(scene);
-        return built;
-    }
-
     // ---------------------------------------------------------------- XML and property references
 
     [Fact]
@@ -138,7 +129,7 @@ public class LibraryComponentTests
     [Fact]
     public void PathWrapsToItsFirstPointAndFindsTheClosestOne()
     {
-        NTPath path = Build("Track", () => new GameObject("Track").AddComponent<NTPath>());
+        NTPath path = TestScene.Build("Track", () => new GameObject("Track").AddComponent<NTPath>());
         path.Points = new[] { new Vector3(0f, 0f, 0f), new Vector3(10f, 0f, 0f), new Vector3(10f, 0f, 10f) };
 
         Assert.Equal(path.Points[0], path.GetNextPoint(2));
@@ -152,7 +143,7 @@ public class LibraryComponentTests
     [Fact]
     public void AutoRotatorsTurnByDegreesPerSecondInTheirSpace()
     {
-        CFX_AutoRotate[] spinners = Build("Effects", () =>
+        CFX_AutoRotate[] spinners = TestScene.Build("Effects", () =>
         {
             CFX_AutoRotate[] made = new CFX_AutoRotate[2];
             for (int i = 0; i < 2; ++i)
@@ -188,7 +179,7 @@ public class LibraryComponentTests
     [Fact]
     public void ParticleEffectRemovesItselfOnceItsParticlesAreGone()
     {
-        ParticleSystem[] bursts = Build("Effects", () => new[] { Burst("Smoke", false), Burst("Sparks", true) });
+        ParticleSystem[] bursts = TestScene.Build("Effects", () => new[] { Burst("Smoke", false), Burst("Sparks", true) });
 
         Engine.Run(1.4f, 0.1f);
         Assert.NotNull(GameObject.Find("Smoke"));
@@ -203,7 +194,7 @@ public class LibraryComponentTests
     [Fact]
     public void ShurikenThreadFixHoldsEmissionForAFrameThenPlaysEverySystem()
     {
-        ParticleSystem[] systems = Build("Effects", () =>
+        ParticleSystem[] systems = TestScene.Build("Effects", () =>
         {
             GameObject explosion = new GameObject("Explosion");
             ParticleSystem[] made = new ParticleSystem[2];
@@ -233,7 +224,7 @@ public class LibraryComponentTests
     public void MovingTextureScrollsItsSharedMaterialAndWrapsAfterAFullTurn()
     {
         Material water = new Material((Shader)null);
-        Build("Sea", () =>
+        TestScene.Build("Sea", () =>
         {
             GameObject sea = new GameObject("Sea");
             sea.AddComponent<MeshRenderer>().sharedMaterial = water;
@@ -255,7 +246,7 @@ public class LibraryComponentTests
     [Fact]
     public void ShadowStaysOnTheGroundUnderItsParentAndShrinksWithItsHeight()
     {
-        NTShadow shadow = Build("Field", () =>
+        NTShadow shadow = TestScene.Build("Field", () =>
         {
             GameObject helicopter = new GameObject("Helicopter");
             helicopter.transform.position = new Vector3(0f, 10f, 0f);
@@ -289,7 +280,7 @@ public class LibraryComponentTests
     [Fact]
     public void PowerProfileCullerKeepsObjectsTheDesktopProfileCanShow()
     {
-        GameObject rain = Build("Field", () =>
+        GameObject rain = TestScene.Build("Field", () =>
         {
             GameObject go = new GameObject("Rain");
             go.AddComponent<PowerProfileCuller>().PowerProfileSetting = PowerProfile.High;
@@ -302,7 +293,7 @@ public class LibraryComponentTests
     [Fact]
     public void AnimationHelperPlaysFromARandomTimeAndPosesAClipWithoutLeavingItRunning()
     {
-        Animation animation = Build("Field", () =>
+        Animation animation = TestScene.Build("Field", () =>
         {
             Animation made = new GameObject("Tower").AddComponent<Animation>();
             AnimationClip idle = new AnimationClip();
@@ -334,7 +325,7 @@ public class LibraryComponentTests
     [Fact]
     public void FindLooksUpChildrenByTagAndNameDirectlyOrThroughTheHierarchy()
     {
-        GameObject tank = Build("Field", () =>
+        GameObject tank = TestScene.Build("Field", () =>
         {
             GameObject root = new GameObject("Tank");
             root.tag = "AimPoint";

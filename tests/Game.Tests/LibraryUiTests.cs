@@ -30,15 +30,6 @@ public class LibraryUiTests
         return texture;
     }
 
-    static T Build<T>(string scene, Func<T> build)
-    {
-        Engine.Reset();
-        T built = default(T);
-        Engine.RegisterScene(scene, () => built = build());
-        Engine.LoadScene(scene);
-        return built;
-    }
-
     /// Records the NGUI messages its object receives.
     class MessageLog : MonoBehaviour
     {
@@ -58,7 +49,7 @@ public class LibraryUiTests
     [Fact]
     public void GuiButtonRaisesPressedForAPressInsideAndShowsThePressedLookBriefly()
     {
-        NTGUIButton button = Build("Hud", () =>
+        NTGUIButton button = TestScene.Build("Hud", () =>
         {
             GameObject go = new GameObject("Fire");
             CentredTexture(go).color = Color.white;
@@ -91,7 +82,7 @@ public class LibraryUiTests
     [Fact]
     public void GuiButtonHeldDownPressesAgainOnlyAfterThePressedLookEnds()
     {
-        NTGUIButton button = Build("Hud", () =>
+        NTGUIButton button = TestScene.Build("Hud", () =>
         {
             GameObject go = new GameObject("Fire");
             CentredTexture(go);
@@ -112,7 +103,7 @@ public class LibraryUiTests
     public void ToggleButtonCyclesItsTexturesAndLockingDisablesIt()
     {
         Texture[] textures = { new Texture(), new Texture(), new Texture() };
-        NTGUIToggleButton toggle = Build("Hud", () =>
+        NTGUIToggleButton toggle = TestScene.Build("Hud", () =>
         {
             GameObject go = new GameObject("Music");
             CentredTexture(go);
@@ -151,7 +142,7 @@ public class LibraryUiTests
     public void ToggleButtonWithoutTexturesFailsAtStart()
     {
         List<string> errors = new List<string>();
-        Build("Hud", () =>
+        TestScene.Build("Hud", () =>
         {
             GameObject go = new GameObject("Music");
             CentredTexture(go);
@@ -164,7 +155,7 @@ public class LibraryUiTests
 
     static NTObjectButton ObjectButtonScene()
     {
-        return Build("Shop", () =>
+        return TestScene.Build("Shop", () =>
         {
             GameObject camera = new GameObject("Camera");
             camera.tag = "MainCamera";
@@ -219,7 +210,7 @@ public class LibraryUiTests
     [Fact]
     public void DraggableIsPickedUpFollowsThePointerAndSnapsBackAfterItIsDropped()
     {
-        NTGUIDraggable draggable = Build("Inventory", () =>
+        NTGUIDraggable draggable = TestScene.Build("Inventory", () =>
         {
             GameObject go = new GameObject("Gem");
             CentredTexture(go);
@@ -249,7 +240,7 @@ public class LibraryUiTests
     public void DraggableShowingItsNonActiveTextureCannotBeDragged()
     {
         Texture spent = new Texture();
-        NTGUIDraggable draggable = Build("Inventory", () =>
+        NTGUIDraggable draggable = TestScene.Build("Inventory", () =>
         {
             GameObject go = new GameObject("Gem");
             CentredTexture(go).texture = spent;
@@ -272,7 +263,7 @@ public class LibraryUiTests
 
     static UIButton ButtonScene(bool colliderOn)
     {
-        return Build("Menu", () =>
+        return TestScene.Build("Menu", () =>
         {
             GameObject go = new GameObject("Play");
             go.AddComponent<BoxCollider>().enabled = colliderOn;
@@ -323,7 +314,7 @@ public class LibraryUiTests
     public void KeyBindingTapsItsButtonAndButtonActivateSetsItsTargetsState()
     {
         GameObject panel = null;
-        GameObject button = Build("Menu", () =>
+        GameObject button = TestScene.Build("Menu", () =>
         {
             panel = new GameObject("Options");
             new GameObject("Slider").transform.parent = panel.transform;
@@ -357,7 +348,7 @@ public class LibraryUiTests
 
     static SettingsSwitchButton SwitchScene(SettingsSwitchButton.SettingType type)
     {
-        return Build("Options", () =>
+        return TestScene.Build("Options", () =>
         {
             GameObject go = new GameObject("Shadows");
             SettingsSwitchButton made = go.AddComponent<SettingsSwitchButton>();
@@ -408,7 +399,7 @@ public class LibraryUiTests
     [Fact]
     public void LanguageSelectionListsTheLanguagesAndAPickSetsTheCurrentOne()
     {
-        UIPopupList list = Build("Options", () =>
+        UIPopupList list = TestScene.Build("Options", () =>
         {
             Localization localization = new GameObject("Localization").AddComponent<Localization>();
             TextAsset english = new TextAsset("Play = Play");
@@ -431,7 +422,7 @@ public class LibraryUiTests
     [Fact]
     public void FrameRateDisplayShowsTheFramesOfTheLastSecondOncePerSecond()
     {
-        UILabel label = Build("Hud", () =>
+        UILabel label = TestScene.Build("Hud", () =>
         {
             GameObject go = new GameObject("Fps");
             go.AddComponent<FrameRateDisplay>();
@@ -450,7 +441,7 @@ public class LibraryUiTests
     public void DragDropItemReportsItsDragAndDropToTheAreaAndReturnsHome()
     {
         DragDropArea area = null;
-        DragDropItem item = Build("Inventory", () =>
+        DragDropItem item = TestScene.Build("Inventory", () =>
         {
             area = new GameObject("Slot").AddComponent<DragDropArea>();
             GameObject go = new GameObject("Gem");
@@ -482,7 +473,7 @@ public class LibraryUiTests
 
     static Carousel CarouselScene(float cullingDistance)
     {
-        return Build("Hangar", () =>
+        return TestScene.Build("Hangar", () =>
         {
             Engine.SetLayers("Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Carousel");
             new GameObject("Centre").AddComponent<NTFocalPoint>();
