@@ -33,7 +33,7 @@ public class AimPointHelper : AimPoint
 	[NTExposedProperty("The radius in which the aim helper is active")]
 	public float ActiveRadius = 2.75f;
 
-	private State m_status;	// State of the sprite. Used for colouring etc
+	private State? m_status;	// State of the sprite. Used for colouring etc
 	/// <summary>
 	/// Kept so deactivating the helper can restore the circle's look.
 	/// </summary>
@@ -130,13 +130,13 @@ public class AimPointHelper : AimPoint
 	public void ActivateHelper()
 	{
 		m_helperActive = true;
+		m_status = null;
 		ChangeState(State.NotTouching);
 	}
 
 	private void ChangeState(State state)
 	{
-		// While inactive no state is recorded, so after ActivateHelper the first change always
-		// applies.
+		// ActivateHelper clears the recorded state, so the first change after it always applies.
 		if (!m_helperActive) return;
 
 		// Materials and effects change only on a real transition, so repeated Place calls do not

@@ -89,6 +89,8 @@ public class TutorialTests
 
             AimPointHelper aim = Find<AimPointHelper>("AimPoint");
             Renderer circle = Find<MeshRenderer>("AimingCircle");
+            Assert.Same(aim.NotTouchingMaterial, circle.sharedMaterial);
+            Assert.True(aim.NotTouchingEffect.isPlaying);
             player.Do("touch " + OnScreen("FlyHere") + "\nwait 1");
             Assert.Same(aim.MovingMaterial, circle.sharedMaterial);
             player.Do("wait 2.5\nlift\nwait 2");
