@@ -14,8 +14,11 @@ namespace UnityEngine
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
         public bool isTrigger { get; set; }
 
+        /// The world box; an empty box (centre and size zero) while the collider is off or its object inactive.
+        public Bounds bounds { get { return enabled && gameObject.activeInHierarchy ? worldBounds : new Bounds(); } }
+
         /// World axis-aligned box: a unit box at the transform, scaled by its lossy scale.
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Physics.Abs(transform.lossyScale)); } }
+        internal virtual Bounds worldBounds { get { return new Bounds(transform.position, Physics.Abs(transform.lossyScale)); } }
 
         public Rigidbody attachedRigidbody
         {
@@ -36,7 +39,7 @@ namespace UnityEngine
         /// Shape test against a sphere in world space (box shapes by their world bounds).
         internal virtual bool OverlapsSphere(Vector3 position, float radius)
         {
-            Bounds box = bounds;
+            Bounds box = worldBounds;
             Vector3 closest = Vector3.Max(box.min, Vector3.Min(box.max, position));
             return (closest - position).sqrMagnitude <= radius * radius;
         }
@@ -60,7 +63,7 @@ namespace UnityEngine
             }
         }
 
-        public override Bounds bounds { get { return new Bounds(worldCenter, Vector3.one * (2f * worldRadius)); } }
+        internal override Bounds worldBounds { get { return new Bounds(worldCenter, Vector3.one * (2f * worldRadius)); } }
 
         internal override bool OverlapsSphere(Vector3 position, float radius)
         {
@@ -77,7 +80,7 @@ namespace UnityEngine
         public Vector3 size { get { return m_size; } set { m_size = value; } }
 
         /// The box turned by the transform's rotation, enclosed in a world axis-aligned box.
-        public override Bounds bounds
+        internal override Bounds worldBounds
         {
             get
             {
@@ -288,7 +291,7 @@ namespace UnityEngine
             {
                 return other.OverlapsSphere(sphere.worldCenter, sphere.worldRadius);
             }
-            return a.bounds.Intersects(b.bounds);
+            return a.worldBounds.Intersects(b.worldBounds);
         }
 
         internal static Vector3 Abs(Vector3 v)

@@ -19,9 +19,13 @@ public class MissionTests
             GameplayManager manager = UnityEngine.Object.FindObjectOfType<GameplayManager>();
             IntelMarker intel = UnityEngine.Object.FindObjectOfType<IntelMarker>();
             HudManager hud = UnityEngine.Object.FindObjectOfType<HudManager>();
+            Helicopter helicopter = UnityEngine.Object.FindObjectOfType<Helicopter>();
             player.Do(Start);
             Assert.Null(GameObject.Find("Raider"));
             Assert.Null(GameObject.Find("IntelPad"));
+            Hold(player, intel.transform.position, 3f);
+            player.Do(Screen("touch", intel.transform.position) + "\nlift\nwait 0.5");
+            Assert.Equal(FlyingState.Flying, helicopter.FlyingStatus);
 
             player.Do("key N");
             List<string> shown = Messages(player, 6f);
@@ -32,7 +36,8 @@ public class MissionTests
             Assert.Equal(IntelMarker.PickupStatus.Available, intel.Status);
 
             Hold(player, intel.transform.position, 3f);
-            player.Do(Screen("touch", intel.transform.position) + "\nlift");
+            player.Do(Screen("touch", intel.transform.position) + "\nlift\nwait 0.5");
+            Assert.Equal(FlyingState.Landing, helicopter.FlyingStatus);
             shown.AddRange(Messages(player, 58f));
 
             Assert.Equal(IntelMarker.PickupStatus.PickedUp, intel.Status);
