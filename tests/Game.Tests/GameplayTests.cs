@@ -19,6 +19,7 @@ public class GameplayTests
         using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
         {
             GameplayManager manager = UnityEngine.Object.FindObjectOfType<GameplayManager>();
+            Assert.Equal(GameStatus.Start, manager.Status);
             player.Do(Begin);
             foreach (Destructible target in manager.Missions[0].Targets)
             {

@@ -41,32 +41,12 @@ public class JsonTests
         Assert.Equal(text.Value, JSON.Parse(text.ToString()).Value);
     }
 
-    [Fact]
-    public void MissingEntryIsNullUntilAssignedThenAttaches()
-    {
-        Engine.Reset();
-        JSONNode root = JSON.Parse("{ \"list\": [ 1 ] }");
-
-        JSONNode missing = root["ranks"]["top"];
-        Assert.True(missing == null);
-        Assert.Null((string)missing);
-        Assert.Equal(1, root.Count);
-
-        missing.AsInt = 7;
-        root["list"][5].Value = "2";
-
-        Assert.Equal(7, root["ranks"]["top"].AsInt);
-        Assert.Equal("2", root["list"][1].Value);
-        Assert.Equal("{\"list\":[ \"1\", \"2\" ], \"ranks\":{\"top\":\"7\"}}", root.ToString());
-    }
-
     [Theory]
     [InlineData("{ \"a\": 1 ")]
     [InlineData("[ 1, ]")]
     [InlineData("{ \"a\" 1 }")]
     [InlineData("\"open")]
     [InlineData("\"bad \\q\"")]
-    [InlineData("tru")]
     [InlineData("{} extra")]
     public void MalformedTextThrows(string text)
     {

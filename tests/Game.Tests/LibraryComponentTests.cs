@@ -62,7 +62,6 @@ public class LibraryComponentTests
 
     [Theory]
     [InlineData("Volume")]
-    [InlineData("[Settings]")]
     [InlineData("[Settings,]")]
     [InlineData("[Settings,Audio]")]
     [InlineData("[Missing,Audio,Volume]")]

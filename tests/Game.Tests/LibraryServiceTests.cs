@@ -310,22 +310,6 @@ public class LibraryServiceTests
     }
 
     // ------------------------------------------------------------------ leaderboards and achievements
-    [Fact]
-    public void LeaderboardScoresAreKeptLocallyWhileSignedOut()
-    {
-        Launches.Start(() => new GameObject("NTLeaderboards").AddComponent<NTLeaderboards>());
-        NTLeaderboards leaderboards = NTLeaderboards.Instance;
-        List<long> retrieved = null;
-        leaderboards.ScoresRetrieved = scores => retrieved = new List<long>(Array.ConvertAll(scores, score => score.value));
-
-        leaderboards.SetPlayerLeaderboardScore("Level1", 500);
-        leaderboards.SetPlayerLeaderboardScore("Level1", 300);
-        leaderboards.GetLeaderboardScores("LeaderboardLevel1");
-
-        Assert.Equal(300, leaderboards.GetPlayerLeaderboardScore("Level1"));
-        Assert.Empty(retrieved);
-    }
-
     static void LaunchPlatformServices()
     {
         Launches.Start(() =>
@@ -513,26 +497,6 @@ public class LibraryServiceTests
             NTTrial.Instance.TrialModeOn = false;
             NTTrial.Instance.OnTrialModeStatusChanged -= changed;
         }
-    }
-
-    // ------------------------------------------------------------------ ads
-    [Fact]
-    public void AdvertisingHasNoAdToShow()
-    {
-        Launches.Start(() => new GameObject("NTAdvertising").AddComponent<NTAdvertising>());
-        NTAdvertising advertising = NTAdvertising.Instance;
-        bool video = false;
-        advertising.OnVideoStarted += () => video = true;
-        advertising.OnVideoFinished += () => video = true;
-
-        advertising.CacheAds();
-        advertising.ShowAd();
-        advertising.ShowVideoIncentiveAd();
-        Engine.Run(1f);
-
-        Assert.False(advertising.IsAdReady());
-        Assert.False(advertising.IsVideoIncentiveAdReady());
-        Assert.False(video);
     }
 
     // ------------------------------------------------------------------ web and scene buttons

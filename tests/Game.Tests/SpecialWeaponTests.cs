@@ -87,6 +87,7 @@ public class SpecialWeaponTests
         using (PlayerHarness player = Level())
         {
             AudioSource ready = Sound("Predator", "PredatorReady");
+            Assert.Null(GameObject.Find("SpecialButton_Predator"));
             string output = player.Do(Kills(1) + "click SpecialButton_Predator\nwait 1");
             Assert.Contains("Not clickable (collider off): SpecialButton_Predator", output);
             Assert.False(ready.isPlaying);

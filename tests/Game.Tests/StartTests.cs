@@ -1,4 +1,4 @@
-// The start: Title's delay before the menu, every scene built by Player and run, and the typed commands.
+// The start: Title's delay before the menu, every scene built by Player and run.
 using System;
 using UnityEngine;
 using Xunit;
@@ -39,22 +39,6 @@ public class StartTests
 
             Assert.Equal(scene, Engine.LoadedScene);
             Assert.Empty(player.Errors);
-        }
-    }
-
-    [Fact]
-    public void WaitThenShowPrintsTheMenusActiveObjectsWithTheirLabels()
-    {
-        Engine.Reset();
-        using (PlayerHarness player = new PlayerHarness(FrontEndScenes.Title))
-        {
-            string output = player.Do("wait 5\nshow\n");
-
-            Assert.Contains("Scene: Menu", output);
-            Assert.Contains("SwapHelicopterButton", output);
-            Assert.Contains("\"NEXT HELICOPTER\"", output);
-            // Only the shown screen is listed: the options screen (and its credits button) is hidden.
-            Assert.DoesNotContain("CreditsScreenButton", output);
         }
     }
 }

@@ -103,6 +103,8 @@ public class TutorialTests
             Assert.True(Find<Mission>("LearnToFly").WasSuccessful);
             Assert.True(Find<Mission>("LearnToShoot").WasSuccessful);
             Assert.Equal(GameStatus.GameOver, Find<GameplayManager>("GameplayManager").Status);
+            Assert.NotNull(GameObject.Find("SummaryPanel"));
+            Assert.Null(GameObject.Find("MainPanel"));
             Assert.Equal(2, EncryptedPlayerPrefs.GetInt("CR_TutStart", 0));
             Assert.Equal(2, EncryptedPlayerPrefs.GetInt("CR_TutFinish", 0));
             Assert.Empty(player.Errors);
@@ -150,6 +152,7 @@ public class TutorialTests
             TargetTutorial tutorial = target.GetComponent<TargetTutorial>();
             player.Do("touch 640 360\nlift\nwait 1\ntouch 640 500\nwait 0.5\nlift");
             Assert.True(Find<Mission>("LearnToFly").WasSuccessful);
+            Assert.Null(Find<Mission>("LearnToShoot").WasSuccessful);
             Assert.False(tutorial.IsRunning);
 
             target.Detected(true, false);
