@@ -382,376 +382,339 @@ namespace SimpleJSON
 		}
 	}
 
-    public class JSONNode
-    {
-        public virtual JSONNode this[int aIndex] { get { return null; } set { } }
+	public class JSONNode
+	{
+		public virtual JSONNode this[int aIndex] { get { return null; } set { } }
 
-        public virtual JSONNode this[string aKey] { get { return null; } set { } }
+		public virtual JSONNode this[string aKey] { get { return null; } set { } }
 
-        public virtual string Value { get { return ""; } set { } }
+		public virtual string Value { get { return ""; } set { } }
 
-        public virtual int Count { get { return 0; } }
+		public virtual int Count { get { return 0; } }
 
-        public virtual void Add(string aKey, JSONNode aItem) { }
+		public virtual void Add(string aKey, JSONNode aItem) { }
 
-        public virtual JSONNode Remove(string aKey) { return null; }
+		public virtual JSONNode Remove(string aKey) { return null; }
 
-        public virtual JSONNode Remove(int aIndex) { return null; }
+		public virtual JSONNode Remove(int aIndex) { return null; }
 
-        public virtual JSONNode Remove(JSONNode aNode) { return null; }
+		public virtual JSONNode Remove(JSONNode aNode) { return null; }
 
-        public virtual IEnumerable<JSONNode> Childs
-        {
-            get { yield break; }
-        }
+		public virtual IEnumerable<JSONNode> Childs
+		{
+			get { yield break; }
+		}
 
-        public override string ToString()
-        {
-            return "JSONNode";
-        }
+		public override string ToString()
+		{
+			return "JSONNode";
+		}
 
-        public virtual string ToString(string aPrefix)
-        {
-            return ToString();
-        }
+		public virtual string ToString(string aPrefix)
+		{
+			return ToString();
+		}
 
-        public virtual void Serialize(System.IO.BinaryWriter aWriter) { }
+		public virtual void Serialize(System.IO.BinaryWriter aWriter) { }
 
-        public virtual int AsInt
-        {
-            get
-            {
-                int v = 0;
-                int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v);
-                return v;
-            }
-            set { Value = value.ToString(CultureInfo.InvariantCulture); }
-        }
+		public virtual int AsInt
+		{
+			get
+			{
+				int v = 0;
+				int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v);
+				return v;
+			}
+			set { Value = value.ToString(CultureInfo.InvariantCulture); }
+		}
 
-        public virtual float AsFloat
-        {
-            get
-            {
-                float v = 0.0f;
-                float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
-                return v;
-            }
-            set { Value = value.ToString(CultureInfo.InvariantCulture); }
-        }
+		public virtual float AsFloat
+		{
+			get
+			{
+				float v = 0.0f;
+				float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
+				return v;
+			}
+			set { Value = value.ToString(CultureInfo.InvariantCulture); }
+		}
 
-        public virtual double AsDouble
-        {
-            get
-            {
-                double v = 0.0;
-                double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
-                return v;
-            }
-            set { Value = value.ToString(CultureInfo.InvariantCulture); }
-        }
+		public virtual double AsDouble
+		{
+			get
+			{
+				double v = 0.0;
+				double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
+				return v;
+			}
+			set { Value = value.ToString(CultureInfo.InvariantCulture); }
+		}
 
-        public virtual bool AsBool
-        {
-            get
-            {
-                bool v = false;
-                bool.TryParse(Value, out v);
-                return v;
-            }
-            set { Value = value ? "true" : "false"; }
-        }
+		public virtual bool AsBool
+		{
+			get
+			{
+				bool v = false;
+				bool.TryParse(Value, out v);
+				return v;
+			}
+			set { Value = value ? "true" : "false"; }
+		}
 
-        public override bool Equals(object obj)
-        {
-            return System.Object.ReferenceEquals(this, obj);
-        }
+		public override bool Equals(object obj)
+		{
+			return System.Object.ReferenceEquals(this, obj);
+		}
 
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
+		}
 
-        public static bool operator ==(JSONNode a, object b)
-        {
-            if (System.Object.ReferenceEquals(a, null))
-                return b == null || b is JSONLazyCreator;
-            return a.Equals(b);
-        }
+		public static bool operator ==(JSONNode a, object b)
+		{
+			if (System.Object.ReferenceEquals(a, null))
+				return b == null || b is JSONLazyCreator;
+			return a.Equals(b);
+		}
 
-        public static bool operator !=(JSONNode a, object b)
-        {
-            return !(a == b);
-        }
+		public static bool operator !=(JSONNode a, object b)
+		{
+			return !(a == b);
+		}
 
-        public static implicit operator string(JSONNode d)
-        {
-            return d == null ? null : d.Value;
-        }
+		public static implicit operator string(JSONNode d)
+		{
+			return d == null ? null : d.Value;
+		}
 
-        internal static string Escape(string aText)
-        {
-            StringBuilder result = new StringBuilder();
-            foreach (char c in aText)
-            {
-                switch (c)
-                {
-                    case '\\': result.Append("\\\\"); break;
-                    case '\"': result.Append("\\\""); break;
-                    case '\n': result.Append("\\n"); break;
-                    case '\r': result.Append("\\r"); break;
-                    case '\t': result.Append("\\t"); break;
-                    case '\b': result.Append("\\b"); break;
-                    case '\f': result.Append("\\f"); break;
-                    default:
-                        if (c < ' ')
-                            result.Append("\\u").Append(((int)c).ToString("x4"));
-                        else
-                            result.Append(c);
-                        break;
-                }
-            }
-            return result.ToString();
-        }
+		internal static string Escape(string aText)
+		{
+			StringBuilder result = new StringBuilder();
+			foreach (char c in aText)
+			{
+				switch (c)
+				{
+					case '\\': result.Append("\\\\"); break;
+					case '\"': result.Append("\\\""); break;
+					case '\n': result.Append("\\n"); break;
+					case '\r': result.Append("\\r"); break;
+					case '\t': result.Append("\\t"); break;
+					case '\b': result.Append("\\b"); break;
+					case '\f': result.Append("\\f"); break;
+					default:
+						if (c < ' ')
+							result.Append("\\u").Append(((int)c).ToString("x4"));
+						else
+							result.Append(c);
+						break;
+				}
+			}
+			return result.ToString();
+		}
 
-        /// <summary>
-        /// Reads one JSON value (object, array, string, number, true, false or null) filling the whole
-        /// text. Numbers and literals are kept as their text in a JSONData. Malformed text throws a
-        /// FormatException naming the position.
-        /// </summary>
-        public static JSONNode Parse(string aJSON)
-        {
-            int i = 0;
-            JSONNode result = ParseValue(aJSON, ref i);
-            SkipWhiteSpace(aJSON, ref i);
-            if (i < aJSON.Length)
-                throw Error(aJSON, i, "unexpected text after the value");
-            return result;
-        }
+		/// <summary>
+		/// Reads one JSON value (object, array, string, number, true, false or null) filling the whole
+		/// text. Numbers and literals are kept as their text in a JSONData. Malformed text throws a
+		/// FormatException naming the position.
+		/// </summary>
+		public static JSONNode Parse(string aJSON)
+		{
+			int i = 0;
+			JSONNode result = ParseValue(aJSON, ref i);
+			SkipWhiteSpace(aJSON, ref i);
+			if (i < aJSON.Length)
+				throw Error(aJSON, i, "unexpected text after the value");
+			return result;
+		}
 
-        private static JSONNode ParseValue(string aJSON, ref int i)
-        {
-            SkipWhiteSpace(aJSON, ref i);
-            if (i >= aJSON.Length)
-                throw Error(aJSON, i, "value expected");
+		private static JSONNode ParseValue(string aJSON, ref int i)
+		{
+			SkipWhiteSpace(aJSON, ref i);
+			if (i >= aJSON.Length)
+				throw Error(aJSON, i, "value expected");
 
-            char c = aJSON[i];
-            if (c == '{')
-            {
-                JSONClass obj = new JSONClass();
-                i++;
-                SkipWhiteSpace(aJSON, ref i);
-                if (i < aJSON.Length && aJSON[i] == '}')
-                {
-                    i++;
-                    return obj;
-                }
-                while (true)
-                {
-                    SkipWhiteSpace(aJSON, ref i);
-                    if (i >= aJSON.Length || aJSON[i] != '"')
-                        throw Error(aJSON, i, "key string expected");
-                    string key = ParseString(aJSON, ref i);
-                    SkipWhiteSpace(aJSON, ref i);
-                    if (i >= aJSON.Length || aJSON[i] != ':')
-                        throw Error(aJSON, i, "':' expected");
-                    i++;
-                    obj.Add(key, ParseValue(aJSON, ref i));
-                    if (EndOfList(aJSON, ref i, '}'))
-                        return obj;
-                }
-            }
-            if (c == '[')
-            {
-                JSONArray arr = new JSONArray();
-                i++;
-                SkipWhiteSpace(aJSON, ref i);
-                if (i < aJSON.Length && aJSON[i] == ']')
-                {
-                    i++;
-                    return arr;
-                }
-                while (true)
-                {
-                    arr.Add(null, ParseValue(aJSON, ref i));
-                    if (EndOfList(aJSON, ref i, ']'))
-                        return arr;
-                }
-            }
-            if (c == '"')
-                return new JSONData(ParseString(aJSON, ref i));
+			char c = aJSON[i];
+			if (c == '{')
+			{
+				JSONClass obj = new JSONClass();
+				i++;
+				SkipWhiteSpace(aJSON, ref i);
+				if (i < aJSON.Length && aJSON[i] == '}')
+				{
+					i++;
+					return obj;
+				}
+				while (true)
+				{
+					SkipWhiteSpace(aJSON, ref i);
+					if (i >= aJSON.Length || aJSON[i] != '"')
+						throw Error(aJSON, i, "key string expected");
+					string key = ParseString(aJSON, ref i);
+					SkipWhiteSpace(aJSON, ref i);
+					if (i >= aJSON.Length || aJSON[i] != ':')
+						throw Error(aJSON, i, "':' expected");
+					i++;
+					obj.Add(key, ParseValue(aJSON, ref i));
+					if (EndOfList(aJSON, ref i, '}'))
+						return obj;
+				}
+			}
+			if (c == '[')
+			{
+				JSONArray arr = new JSONArray();
+				i++;
+				SkipWhiteSpace(aJSON, ref i);
+				if (i < aJSON.Length && aJSON[i] == ']')
+				{
+					i++;
+					return arr;
+				}
+				while (true)
+				{
+					arr.Add(null, ParseValue(aJSON, ref i));
+					if (EndOfList(aJSON, ref i, ']'))
+						return arr;
+				}
+			}
+			if (c == '"')
+				return new JSONData(ParseString(aJSON, ref i));
 
-            int start = i;
-            while (i < aJSON.Length && (char.IsLetterOrDigit(aJSON[i]) || aJSON[i] == '-' || aJSON[i] == '+' || aJSON[i] == '.'))
-                i++;
-            string token = aJSON.Substring(start, i - start);
-            if (token == "true" || token == "false" || token == "null" || IsNumber(token))
-                return new JSONData(token);
-            throw Error(aJSON, start, "value expected");
-        }
+			int start = i;
+			while (i < aJSON.Length && (char.IsLetterOrDigit(aJSON[i]) || aJSON[i] == '-' || aJSON[i] == '+' || aJSON[i] == '.'))
+				i++;
+			string token = aJSON.Substring(start, i - start);
+			if (token == "true" || token == "false" || token == "null" || IsNumber(token))
+				return new JSONData(token);
+			throw Error(aJSON, start, "value expected");
+		}
 
-        private static bool IsNumber(string token)
-        {
-            double number;
-            return token.Length > 0 && (token[0] == '-' || char.IsDigit(token[0]))
-                && token.Trim("0123456789+-.eE".ToCharArray()).Length == 0
-                && double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
-        }
+		private static bool IsNumber(string token)
+		{
+			double number;
+			return token.Length > 0 && (token[0] == '-' || char.IsDigit(token[0]))
+				&& token.Trim("0123456789+-.eE".ToCharArray()).Length == 0
+				&& double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+		}
 
-        /// <summary>
-        /// After an element: true at the closing bracket, false at a comma; anything else throws.
-        /// </summary>
-        private static bool EndOfList(string aJSON, ref int i, char close)
-        {
-            SkipWhiteSpace(aJSON, ref i);
-            if (i < aJSON.Length && aJSON[i] == close)
-            {
-                i++;
-                return true;
-            }
-            if (i < aJSON.Length && aJSON[i] == ',')
-            {
-                i++;
-                return false;
-            }
-            throw Error(aJSON, i, "',' or '" + close + "' expected");
-        }
+		/// <summary>
+		/// After an element: true at the closing bracket, false at a comma; anything else throws.
+		/// </summary>
+		private static bool EndOfList(string aJSON, ref int i, char close)
+		{
+			SkipWhiteSpace(aJSON, ref i);
+			if (i < aJSON.Length && aJSON[i] == close)
+			{
+				i++;
+				return true;
+			}
+			if (i < aJSON.Length && aJSON[i] == ',')
+			{
+				i++;
+				return false;
+			}
+			throw Error(aJSON, i, "',' or '" + close + "' expected");
+		}
 
-        private static string ParseString(string aJSON, ref int i)
-        {
-            StringBuilder result = new StringBuilder();
-            i++;
-            while (i < aJSON.Length)
-            {
-                char c = aJSON[i++];
-                if (c == '"')
-                    return result.ToString();
-                if (c != '\\')
-                {
-                    result.Append(c);
-                    continue;
-                }
-                if (i >= aJSON.Length)
-                    break;
-                char e = aJSON[i++];
-                switch (e)
-                {
-                    case '"': result.Append('"'); break;
-                    case '\\': result.Append('\\'); break;
-                    case '/': result.Append('/'); break;
-                    case 'b': result.Append('\b'); break;
-                    case 'f': result.Append('\f'); break;
-                    case 'n': result.Append('\n'); break;
-                    case 'r': result.Append('\r'); break;
-                    case 't': result.Append('\t'); break;
-                    case 'u':
-                        int code;
-                        if (i + 4 > aJSON.Length || !int.TryParse(aJSON.Substring(i, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out code))
-                            throw Error(aJSON, i - 2, "bad \\u escape");
-                        result.Append((char)code);
-                        i += 4;
-                        break;
-                    default:
-                        throw Error(aJSON, i - 2, "bad escape");
-                }
-            }
-            throw Error(aJSON, i, "unterminated string");
-        }
+		private static string ParseString(string aJSON, ref int i)
+		{
+			StringBuilder result = new StringBuilder();
+			i++;
+			while (i < aJSON.Length)
+			{
+				char c = aJSON[i++];
+				if (c == '"')
+					return result.ToString();
+				if (c != '\\')
+				{
+					result.Append(c);
+					continue;
+				}
+				if (i >= aJSON.Length)
+					break;
+				char e = aJSON[i++];
+				switch (e)
+				{
+					case '"': result.Append('"'); break;
+					case '\\': result.Append('\\'); break;
+					case '/': result.Append('/'); break;
+					case 'b': result.Append('\b'); break;
+					case 'f': result.Append('\f'); break;
+					case 'n': result.Append('\n'); break;
+					case 'r': result.Append('\r'); break;
+					case 't': result.Append('\t'); break;
+					case 'u':
+						int code;
+						if (i + 4 > aJSON.Length || !int.TryParse(aJSON.Substring(i, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out code))
+							throw Error(aJSON, i - 2, "bad \\u escape");
+						result.Append((char)code);
+						i += 4;
+						break;
+					default:
+						throw Error(aJSON, i - 2, "bad escape");
+				}
+			}
+			throw Error(aJSON, i, "unterminated string");
+		}
 
-        private static void SkipWhiteSpace(string aJSON, ref int i)
-        {
-            while (i < aJSON.Length && char.IsWhiteSpace(aJSON[i]))
-                i++;
-        }
+		private static void SkipWhiteSpace(string aJSON, ref int i)
+		{
+			while (i < aJSON.Length && char.IsWhiteSpace(aJSON[i]))
+				i++;
+		}
 
-        private static FormatException Error(string aJSON, int i, string message)
-        {
-            return new FormatException("JSON parse error at " + i + ": " + message);
-        }
-    }
+		private static FormatException Error(string aJSON, int i, string message)
+		{
+			return new FormatException("JSON parse error at " + i + ": " + message);
+		}
+	}
 
-    /// <summary>
-    /// Stands for a missing key or index of aNode. It compares equal to null, and the first
-    /// assignment to it (a value, a key, an index or Add) attaches the new node to aNode.
-    /// </summary>
-    internal class JSONLazyCreator : JSONNode
-    {
-        private JSONNode m_Node;
-        private string m_Key;
+	/// <summary>
+	/// Stands for a missing key or index of aNode. It compares equal to null and reads as empty.
+	/// </summary>
+	internal class JSONLazyCreator : JSONNode
+	{
+		public JSONLazyCreator(JSONNode aNode)
+		{
+		}
 
-        public JSONLazyCreator(JSONNode aNode)
-        {
-            m_Node = aNode;
-            m_Key = null;
-        }
+		public JSONLazyCreator(JSONNode aNode, string aKey)
+		{
+		}
 
-        public JSONLazyCreator(JSONNode aNode, string aKey)
-        {
-            m_Node = aNode;
-            m_Key = aKey;
-        }
+		public override JSONNode this[int aIndex]
+		{
+			get { return new JSONLazyCreator(this); }
+		}
 
-        private void Set(JSONNode aVal)
-        {
-            if (System.Object.ReferenceEquals(m_Node, null))
-                return;
-            m_Node.Add(m_Key, aVal);
-            m_Node = null;
-        }
+		public override JSONNode this[string aKey]
+		{
+			get { return new JSONLazyCreator(this, aKey); }
+		}
 
-        public override JSONNode this[int aIndex]
-        {
-            get { return new JSONLazyCreator(this); }
-            set
-            {
-                JSONArray tmp = new JSONArray();
-                tmp.Add(null, value);
-                Set(tmp);
-            }
-        }
+		public override string Value
+		{
+			get { return ""; }
+		}
 
-        public override JSONNode this[string aKey]
-        {
-            get { return new JSONLazyCreator(this, aKey); }
-            set
-            {
-                JSONClass tmp = new JSONClass();
-                tmp.Add(aKey, value);
-                Set(tmp);
-            }
-        }
+		public override bool Equals(object obj)
+		{
+			return obj == null || System.Object.ReferenceEquals(this, obj);
+		}
 
-        public override void Add(string aKey, JSONNode aItem)
-        {
-            if (string.IsNullOrEmpty(aKey))
-                this[0] = aItem;
-            else
-                this[aKey] = aItem;
-        }
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
+		}
 
-        public override string Value
-        {
-            get { return ""; }
-            set { Set(new JSONData(value)); }
-        }
+		public override string ToString()
+		{
+			return "";
+		}
 
-        public override bool Equals(object obj)
-        {
-            return obj == null || System.Object.ReferenceEquals(this, obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return "";
-        }
-
-        public override string ToString(string aPrefix)
-        {
-            return "";
-        }
-    }
+		public override string ToString(string aPrefix)
+		{
+			return "";
+		}
+	}
 }
