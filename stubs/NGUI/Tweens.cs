@@ -26,17 +26,6 @@ public abstract class UITweener : MonoBehaviour
     bool mStarted;
     float mStartTime;
 
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp(value, 0f, 1f); }
-    }
-
-    public Direction direction
-    {
-        get { return mSign < 0f ? Direction.Reverse : Direction.Forward; }
-    }
-
     void Update()
     {
         if (!mStarted)

@@ -83,9 +83,7 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
 
         public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { float value; m_floats.TryGetValue(propertyName, out value); return value; }
         public void SetVector(string propertyName, Vector4 vector) { m_vectors[propertyName] = vector; }
-        public Vector4 GetVector(string propertyName) { Vector4 value; m_vectors.TryGetValue(propertyName, out value); return value; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_textureOffsets[propertyName] = offset; }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 value; m_textureOffsets.TryGetValue(propertyName, out value); return value; }
     }
@@ -127,7 +125,6 @@ namespace UnityEngine
         public int cullingMask { get { return m_cullingMask; } set { m_cullingMask = value; } }
         public float orthographicSize { get { return m_orthographicSize; } set { m_orthographicSize = value; } }
         public Rect rect { get { return m_rect; } set { m_rect = value; } }
-        public float fieldOfView { get { return m_fieldOfView; } set { m_fieldOfView = value; } }
 
         /// Screen pixels (x, y) and the depth along the camera's forward axis (z).
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -548,8 +545,6 @@ namespace UnityEngine
         public void Play(string stateName) { } // Animator.Play: Unity 4.3+
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { m_bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { bool value; m_bools.TryGetValue(id, out value); return value; }
 
         /// A stable hash of the name (FNV-1a over its characters).
         public static int StringToHash(string name)

@@ -69,7 +69,6 @@ namespace UnityEngine
             s_loadedScene = null;
             s_quit = false;
             s_resources = new Dictionary<string, Object>();
-            ResourcesFolder = null;
             LayerMask.Names = (string[])s_builtinLayers.Clone();
             s_screenWidth = 1024;
             s_screenHeight = 768;
@@ -84,7 +83,6 @@ namespace UnityEngine
             Input.Clear();
             Application.s_logCallback = null;
             Event.current = null;
-            Social.Clear();
             PlayerPrefs.Clear();
             if (PrefsFile != null)
             {
@@ -220,13 +218,11 @@ namespace UnityEngine
             return go;
         }
 
-        /// Registers an asset for Resources.Load(path), beside the files found under ResourcesFolder.
+        /// Registers an asset for Resources.Load(path).
         public static void AddResource(string path, Object asset)
         {
             s_resources[path] = asset;
         }
-
-        public static string ResourcesFolder { get; set; }
 
         /// One frame of deltaTime seconds: fixed steps, Update, coroutines, LateUpdate, OnGUI, end of frame.
         public static void Frame(float deltaTime)

@@ -429,8 +429,6 @@ namespace UnityEngine
     {
         private int m_mask;
 
-        public int value { get { return m_mask; } set { m_mask = value; } }
-
         /// The layer's index in the host's layer table (Engine.SetLayers), or -1.
         public static int NameToLayer(string layerName)
         {
@@ -442,11 +440,6 @@ namespace UnityEngine
             LayerMask mask;
             mask.m_mask = intVal;
             return mask;
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.m_mask;
         }
 
         internal static string[] Names = new string[0];

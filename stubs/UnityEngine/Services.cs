@@ -1,4 +1,5 @@
-// Engine stand-in: time, input, screen, application, logging, prefs, resources, events and attributes.
+// Engine stand-in: time, input, screen, application, logging, prefs, resources, events and attributes; Social
+// answers as a platform that is not there (sign-in refused, no score reported, none loaded).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -420,46 +421,12 @@ namespace UnityEngine
     }
     public sealed class Resources
     {
-        static readonly string[] s_textExtensions = { ".txt", ".json", ".xml", ".bytes", ".csv", ".html", ".htm", ".yaml" };
-
-        /// An asset given by Engine.AddResource, else a file under Engine.ResourcesFolder named by the path
-        /// without extension (text as a TextAsset, anything else a blank Texture); null when there is none.
+        /// The asset given by Engine.AddResource for the path; null when there is none.
         public static Object Load(string path)
         {
             Object asset;
-            if (Engine.s_resources.TryGetValue(path, out asset))
-            {
-                return asset;
-            }
-            if (Engine.ResourcesFolder == null)
-            {
-                return null;
-            }
-            string full = Path.Combine(Engine.ResourcesFolder, path);
-            string folder = Path.GetDirectoryName(full), stem = Path.GetFileName(full);
-            if (!Directory.Exists(folder))
-            {
-                return null;
-            }
-            foreach (string file in Directory.GetFiles(folder))
-            {
-                if (Path.GetFileNameWithoutExtension(file) != stem)
-                {
-                    continue;
-                }
-                if (Array.IndexOf(s_textExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)
-                {
-                    asset = new TextAsset(File.ReadAllText(file));
-                }
-                else
-                {
-                    asset = new Texture();
-                }
-                asset.name = stem;
-                Engine.s_resources[path] = asset;
-                return asset;
-            }
-            return null;
+            Engine.s_resources.TryGetValue(path, out asset);
+            return asset;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
@@ -518,7 +485,8 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// Leaderboards kept in memory; sign-in is not rebuilt (Authenticate answers false).
+    /// No social platform here (sign-in is not rebuilt): Authenticate answers false, no score is reported
+    /// and LoadScores finds none.
     public static class Social
     {
         sealed class LocalUser : UnityEngine.SocialPlatforms.ILocalUser
@@ -532,62 +500,31 @@ namespace UnityEngine
             }
         }
 
-        sealed class Score : UnityEngine.SocialPlatforms.IScore
-        {
-            public string leaderboardID { get; set; }
-            public long value { get; set; }
-        }
-
         static readonly UnityEngine.SocialPlatforms.ILocalUser s_localUser = new LocalUser();
-        static Dictionary<string, List<UnityEngine.SocialPlatforms.IScore>> s_boards = new Dictionary<string, List<UnityEngine.SocialPlatforms.IScore>>();
-
-        internal static void Clear()
-        {
-            s_boards.Clear();
-        }
 
         public static UnityEngine.SocialPlatforms.ILocalUser localUser { get { return s_localUser; } }
         public static void ShowLeaderboardUI() { }
 
         public static void LoadScores(string leaderboardID, Action<UnityEngine.SocialPlatforms.IScore[]> callback)
         {
-            List<UnityEngine.SocialPlatforms.IScore> scores;
-            if (!s_boards.TryGetValue(leaderboardID, out scores))
-            {
-                scores = new List<UnityEngine.SocialPlatforms.IScore>();
-            }
             if (callback != null)
             {
-                callback(scores.ToArray());
+                callback(new UnityEngine.SocialPlatforms.IScore[0]);
             }
         }
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            List<UnityEngine.SocialPlatforms.IScore> scores;
-            if (!s_boards.TryGetValue(board, out scores))
-            {
-                scores = new List<UnityEngine.SocialPlatforms.IScore>();
-                s_boards[board] = scores;
-            }
-            Score entry = new Score();
-            entry.leaderboardID = board;
-            entry.value = score;
-            scores.Add(entry);
             if (callback != null)
             {
-                callback(true);
+                callback(false);
             }
         }
     }
 }
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IScore
-    {
-        string leaderboardID { get; }
-        long value { get; }
-    }
+    public interface IScore { }
     public interface IUserProfile { }
     public interface ILocalUser : IUserProfile
     {
