@@ -7,31 +7,31 @@ using UnityEngine;
 /// </summary>
 public class MonoGlobalSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
-    private static T s_instance;
+    private static T ms_instance;
 
     public static T Instance
     {
         get
         {
-            if (s_instance == null)
+            if (ms_instance == null)
             {
-                s_instance = (T)FindObjectOfType(typeof(T));
-                if (s_instance == null)
+                ms_instance = (T)FindObjectOfType(typeof(T));
+                if (ms_instance == null)
                 {
-                    s_instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                    ms_instance = new GameObject(typeof(T).Name).AddComponent<T>();
                 }
             }
-            return s_instance;
+            return ms_instance;
         }
     }
 
     private void Awake()
     {
-        if (s_instance == null)
+        if (ms_instance == null)
         {
-            s_instance = (T)(object)this;
+            ms_instance = (T)(object)this;
         }
-        else if (s_instance != this)
+        else if (ms_instance != this)
         {
             Destroy(gameObject);
             return;
@@ -44,9 +44,9 @@ public class MonoGlobalSingleton<T> : MonoBehaviour where T : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
-        if (System.Object.ReferenceEquals(s_instance, this))
+        if (System.Object.ReferenceEquals(ms_instance, this))
         {
-            s_instance = null;
+            ms_instance = null;
         }
     }
 

@@ -6,34 +6,34 @@ using UnityEngine;
 /// </summary>
 public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
-    private static T s_instance;
+    private static T ms_instance;
 
     public static T Instance
     {
         get
         {
-            if (s_instance == null)
+            if (ms_instance == null)
             {
-                s_instance = (T)FindObjectOfType(typeof(T));
-                if (s_instance == null)
+                ms_instance = (T)FindObjectOfType(typeof(T));
+                if (ms_instance == null)
                 {
-                    s_instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                    ms_instance = new GameObject(typeof(T).Name).AddComponent<T>();
                 }
             }
-            return s_instance;
+            return ms_instance;
         }
     }
 
     public static bool Exists
     {
-        get { return s_instance != null || FindObjectOfType(typeof(T)) != null; }
+        get { return ms_instance != null || FindObjectOfType(typeof(T)) != null; }
     }
 
     private void Awake()
     {
-        if (s_instance == null)
+        if (ms_instance == null)
         {
-            s_instance = (T)(object)this;
+            ms_instance = (T)(object)this;
         }
         Init();
     }
@@ -42,9 +42,9 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (System.Object.ReferenceEquals(s_instance, this))
+        if (System.Object.ReferenceEquals(ms_instance, this))
         {
-            s_instance = null;
+            ms_instance = null;
         }
     }
 }
