@@ -57,8 +57,6 @@ namespace UnityEngine
     }
     public class Material : Object
     {
-        private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
-        private readonly Dictionary<string, Vector4> m_vectors = new Dictionary<string, Vector4>();
         private readonly Dictionary<string, Vector2> m_textureOffsets = new Dictionary<string, Vector2>();
 
         public Material(Shader shader)
@@ -73,8 +71,6 @@ namespace UnityEngine
             shader = source.shader;
             color = source.color;
             mainTexture = source.mainTexture;
-            m_floats = new Dictionary<string, float>(source.m_floats);
-            m_vectors = new Dictionary<string, Vector4>(source.m_vectors);
             m_textureOffsets = new Dictionary<string, Vector2>(source.m_textureOffsets);
         }
 
@@ -82,8 +78,8 @@ namespace UnityEngine
         public Color color { get; set; }
         public Texture mainTexture { get; set; }
 
-        public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
-        public void SetVector(string propertyName, Vector4 vector) { m_vectors[propertyName] = vector; }
+        public void SetFloat(string propertyName, float value) { } // shader inputs: nothing is rendered
+        public void SetVector(string propertyName, Vector4 vector) { }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_textureOffsets[propertyName] = offset; }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 value; m_textureOffsets.TryGetValue(propertyName, out value); return value; }
     }
@@ -538,13 +534,12 @@ namespace UnityEngine
     }
     public sealed class Animator : Behaviour
     {
-        private readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
         private float m_speed = 1f;
 
         public float speed { get { return m_speed; } set { m_speed = value; } }
         public void Play(string stateName) { } // Animator.Play: Unity 4.3+
-        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-        public void SetBool(int id, bool value) { m_bools[id] = value; }
+        public void SetBool(string name, bool value) { } // parameters of animations that are not played
+        public void SetBool(int id, bool value) { }
 
         /// A stable hash of the name (FNV-1a over its characters).
         public static int StringToHash(string name)

@@ -692,11 +692,6 @@ namespace SimpleJSON
 			get { return new JSONLazyCreator(this, aKey); }
 		}
 
-		public override string Value
-		{
-			get { return ""; }
-		}
-
 		public override bool Equals(object obj)
 		{
 			return obj == null || System.Object.ReferenceEquals(this, obj);
