@@ -732,9 +732,9 @@ public class GameplayManager : MonoBehaviour {
     }
 
     private void InputHeldReleasedEvent() {
-        if (!m_allowedInput) { return; }
-
         m_mouseDown = false;
+
+        if (!m_allowedInput) { return; }
 
         m_aimPoint.Release();
         m_helicopter.Stop();

@@ -128,12 +128,16 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
     /// <summary>
     /// Pause event dust effect speed, so we can resume properly
     /// </summary>
-    private float m_saveDustEffectSpeed;
+    private float m_saveDustEffectSpeed = 1f;
 
     /// <summary>
     /// Pause event locked on effect speed, so we can resume properly
     /// </summary>
     private float m_saveLockOnEffectSpeed;
+    /// <summary>
+    /// Whether the pause event paused the lock on sound, so we can resume it
+    /// </summary>
+    private bool m_lockonSoundPaused;
     /// <summary>
     /// Pause event smoke effect speed, so we can resume properly
     /// </summary>
@@ -783,7 +787,7 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
             m_dust.particleSystem.Clear(true);
             m_dust.particleSystem.Play();
             // Dust speed reuses the last value saved by Pause or Slow; before either has run it is
-            // 0.
+            // normal speed.
             m_dust.particleSystem.playbackSpeed = m_saveDustEffectSpeed;
         }
     }
@@ -1882,6 +1886,7 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
         if (m_lockonSound.isPlaying)
         {
             m_lockonSound.Pause();
+            m_lockonSoundPaused = true;
         }
         // Only a dynamic body has its velocities saved; Resume restores physics only when they
         // were saved, so a kinematic helicopter stays kinematic.
@@ -1944,6 +1949,11 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
         {
             m_lockOnEffect.particleSystem.Play();
             m_lockOnEffect.particleSystem.playbackSpeed = m_saveLockOnEffectSpeed;
+        }
+        if (m_lockonSoundPaused)
+        {
+            m_lockonSound.Play();
+            m_lockonSoundPaused = false;
         }
         if (m_lockonSound.isPlaying)
         {

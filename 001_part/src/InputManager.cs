@@ -43,7 +43,7 @@ public class InputManager : MonoSingleton<InputManager>
     }
 
 
-    void FixedUpdate()
+    void Update()
     {
         if (Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.Pause))
         {

@@ -239,9 +239,10 @@ public class GameplayTests
             using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
             {
                 GameplayManager manager = UnityEngine.Object.FindObjectOfType<GameplayManager>();
-                player.Do(Begin);
+                Transform helicopter = UnityEngine.Object.FindObjectOfType<Helicopter>().transform;
+                player.Do(Begin + "touch 640 600\nwait 1");
                 GameObject.Find("Bunker").GetComponent<Destructible>().Hit(100, Unit.ActiveHelicopter, WeaponType.Projectile);
-                player.Do("wait 0.1");
+                player.Do("wait 0.1\nlift");
 
                 Assert.Equal("00100", GameObject.Find("Score").GetComponent<UILabel>().text);
                 Assert.Equal(1, kills);
@@ -252,6 +253,10 @@ public class GameplayTests
 
                 Assert.Equal("Main Camera", Camera.main.name);
                 Assert.Null(GameplayManager.SlowMotionFactor);
+
+                // The hold let go under the kill camera does not steer north once input is back.
+                player.Do("wait 6");
+                Assert.True(helicopter.position.z < 30f, helicopter.position.ToString());
                 Assert.Empty(player.Errors);
             }
         }
@@ -331,6 +336,36 @@ public class GameplayTests
 
             Assert.Null(GameObject.Find("HornetMissile(Clone)"));
             Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void ATapInAFrameOfSeveralFixedStepsIsOneClick()
+    {
+        Engine.Reset();
+        int clicks = 0, doubleClicks = 0;
+        Action<Vector3> click = position => ++clicks, doubleClick = position => ++doubleClicks;
+        InputManager.OnClick += click;
+        InputManager.OnDoubleClick += doubleClick;
+        try
+        {
+            using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+            {
+                Engine.PointerDown(new Vector2(640f, 360f));
+                Engine.Frame(0.05f);
+                Engine.PointerUp();
+                Engine.Frame(0.05f);
+                Engine.Run(0.5f);
+
+                Assert.Equal(1, clicks);
+                Assert.Equal(0, doubleClicks);
+                Assert.Empty(player.Errors);
+            }
+        }
+        finally
+        {
+            InputManager.OnClick -= click;
+            InputManager.OnDoubleClick -= doubleClick;
         }
     }
 
