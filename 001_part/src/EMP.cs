@@ -30,6 +30,10 @@ using UnityEngine;
 		/// Audio Source
 		/// </summary>
 		AudioSource m_audioSource;
+		/// <summary>
+		/// Was the sound paused by Pause (so Resume carries it on)?
+		/// </summary>
+		bool m_audioPaused;
 		
 		protected override void Awake ()
 		{
@@ -104,6 +108,7 @@ using UnityEngine;
 			base.Pause ();
 			
 			// m_audioSource is set in Start; a Pause before Start throws.
+			m_audioPaused = m_audioSource.isPlaying;
 			if (m_audioSource.isPlaying)
 				m_audioSource.Pause();
 			if (m_particleSystem && m_particleSystem.isPlaying)
@@ -115,9 +120,10 @@ using UnityEngine;
 		public override void Resume() {
 			base.Resume ();
 			
-			// A paused source reports isPlaying false, so this Play may not run after Pause.
-			if (m_audioSource.isPlaying)
+			// A paused source reports isPlaying false, so the flag Pause set says what to carry on.
+			if (m_audioPaused)
 				m_audioSource.Play();
+			m_audioPaused = false;
 			if (m_particleSystem)
 				m_particleSystem.Play();
 		}

@@ -77,6 +77,7 @@ using UnityEngine;
 		ParticleSystem m_cursorEffect;
 		ParticleSystem m_currentTargetEffect;
 		AudioSource m_flyingAudioSource;
+		bool m_flyingAudioPaused;
 		
 		protected override void Awake () {
 		    SpecialWeaponDetails swp = MonoGlobalSingleton<GameState>.Instance.GetSpecialWeapon(Unit.PrecisionAirstrike);
@@ -231,13 +232,16 @@ using UnityEngine;
 		public override void Pause() {
 			base.Pause ();
 			
+			m_flyingAudioPaused = m_flyingAudioSource.isPlaying;
 			if (m_flyingAudioSource.isPlaying)
 				m_flyingAudioSource.Pause();
 		}
 		public override void Resume() {
 			base.Resume ();
 			
-			if (m_flyingAudioSource.isPlaying)
+			// A paused source reports isPlaying false, so the flag Pause set says what to carry on.
+			if (m_flyingAudioPaused)
 				m_flyingAudioSource.Play ();
+			m_flyingAudioPaused = false;
 		}
 	}

@@ -32,6 +32,7 @@ public class PredatorMissile : SpecialWeapon
     private ParticleSystem m_targetEffect;
     private ParticleSystem m_cursorEffect;
     private AudioSource m_fireAudioSource;
+    private bool m_fireAudioPaused;
     private bool m_fired;
 
     protected override void Awake()
@@ -191,6 +192,7 @@ public class PredatorMissile : SpecialWeapon
 
         // Pause and Resume use the audio source without a null check, so Start must have run
         // first.
+        m_fireAudioPaused = m_fireAudioSource.isPlaying;
         if (m_fireAudioSource.isPlaying)
         {
             m_fireAudioSource.Pause();
@@ -201,9 +203,11 @@ public class PredatorMissile : SpecialWeapon
     {
         base.Resume();
 
-        if (m_fireAudioSource.isPlaying)
+        // A paused source reports isPlaying false, so the flag Pause set says what to carry on.
+        if (m_fireAudioPaused)
         {
             m_fireAudioSource.Play();
         }
+        m_fireAudioPaused = false;
     }
 }

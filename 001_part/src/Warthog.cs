@@ -50,6 +50,10 @@ public class Warthog : SpecialWeapon
     private AudioSource m_firingStartAudioSource;
     private AudioSource m_firingLoopAudioSource;
     private AudioSource m_firingEndAudioSource;
+    private bool m_flyingAudioPaused;
+    private bool m_firingStartAudioPaused;
+    private bool m_firingLoopAudioPaused;
+    private bool m_firingEndAudioPaused;
 
     private LineRenderer m_lineRenderer;
     private ParticleSystem m_cursorEffect;
@@ -418,15 +422,19 @@ public class Warthog : SpecialWeapon
         m_lineRenderer.SetVertexCount(0);
         m_vertexCount = 0;
 
+        m_flyingAudioPaused = m_flyingAudioSource.isPlaying;
         if (m_flyingAudioSource.isPlaying)
             m_flyingAudioSource.Pause();
 
+        m_firingStartAudioPaused = m_firingStartAudioSource.isPlaying;
         if (m_firingStartAudioSource.isPlaying)
             m_firingStartAudioSource.Pause();
 
+        m_firingLoopAudioPaused = m_firingLoopAudioSource.isPlaying;
         if (m_firingLoopAudioSource.isPlaying)
             m_firingLoopAudioSource.Pause();
 
+        m_firingEndAudioPaused = m_firingEndAudioSource.isPlaying;
         if (m_firingEndAudioSource.isPlaying)
             m_firingEndAudioSource.Pause();
     }
@@ -437,17 +445,19 @@ public class Warthog : SpecialWeapon
         m_lineRenderer.SetVertexCount(0);
         m_vertexCount = 0;
 
-        // Resume checks isPlaying on sources that Pause has just paused.
-        if (m_flyingAudioSource.isPlaying)
+        // A paused source reports isPlaying false, so the flags Pause set say what to carry on.
+        if (m_flyingAudioPaused)
             m_flyingAudioSource.Play();
 
-        if (m_firingStartAudioSource.isPlaying)
+        if (m_firingStartAudioPaused)
             m_firingStartAudioSource.Play();
 
-        if (m_firingLoopAudioSource.isPlaying)
+        if (m_firingLoopAudioPaused)
             m_firingLoopAudioSource.Play();
 
-        if (m_firingEndAudioSource.isPlaying)
+        if (m_firingEndAudioPaused)
             m_firingEndAudioSource.Play();
+        m_flyingAudioPaused = m_firingStartAudioPaused = false;
+        m_firingLoopAudioPaused = m_firingEndAudioPaused = false;
     }
 }

@@ -37,6 +37,7 @@ public abstract class Weapon : MonoBehaviour, IPausable
     protected Vector3? m_targetPosition;
 
     AudioSource m_fireAudioSource;
+    bool m_fireAudioPaused;
 
     protected virtual void Start()
     {
@@ -137,6 +138,7 @@ public abstract class Weapon : MonoBehaviour, IPausable
     {
         m_paused = true;
 		// Only a clip that is already playing is paused.
+		m_fireAudioPaused = m_fireAudioSource && m_fireAudioSource.isPlaying;
 		if (m_fireAudioSource && m_fireAudioSource.isPlaying)
 		{
 			m_fireAudioSource.Pause();
@@ -148,11 +150,15 @@ public abstract class Weapon : MonoBehaviour, IPausable
         m_slowfactor = 1.0f;
         m_slowmo = false;
         m_paused = false;
-		if (m_fireAudioSource && m_fireAudioSource.isPlaying)
+		if (m_fireAudioSource)
 		{
-			m_fireAudioSource.pitch *= 1;
-			m_fireAudioSource.Play();
+			// Resume also ends slow motion, so the pitch Slow lowered goes back to normal.
+			m_fireAudioSource.pitch = 1;
+			// Only a clip that Pause paused carries on; a playing one is not restarted.
+			if (m_fireAudioPaused)
+				m_fireAudioSource.Play();
 		}
+		m_fireAudioPaused = false;
     }
 
     public virtual void Slow(float factor)
@@ -161,8 +167,7 @@ public abstract class Weapon : MonoBehaviour, IPausable
         m_slowfactor = factor;
 		if (m_fireAudioSource && m_fireAudioSource.isPlaying)
 		{
-			// Pitch is multiplied, not set, so repeated slows compound and Resume does not restore
-			// it.
+			// Pitch is multiplied, not set, so repeated slows compound; Resume sets it back to 1.
 			m_fireAudioSource.pitch *= factor;
 		}
     }

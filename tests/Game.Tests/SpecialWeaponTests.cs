@@ -153,6 +153,23 @@ public class SpecialWeaponTests
     }
 
     [Fact]
+    public void PauseAndResumeCarryOnTheEmpSound()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = Level())
+        {
+            AudioSource electric = Sound("EMP", "Electric");
+            player.Do(Kills(1) + "click SpecialButton_EMP\nwait 0.3\nkey P\nwait 1");
+            Assert.False(electric.isPlaying);
+
+            player.Do("key P\nwait 0.2");
+
+            Assert.True(electric.isPlaying);
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
     public void APredatorTapDestroysWhatIsInItsRadiusThenTheViewComesBackAndTheStreakIsCleared()
     {
         Engine.Reset();
@@ -208,8 +225,9 @@ public class SpecialWeaponTests
             Destructible guard = Find<Destructible>("IntelGuard");
             player.Do(Kills(4) + "click SpecialButton_Warthog\nwait 1");
             string draw = TapOn(new Vector3(0f, 0f, 8f)).Replace("lift\n", "wait 0.5\n") + TapOn(guard.transform.position).Replace("touch", "drag");
-            player.Do(draw);
+            player.Do(draw + "key P\nwait 1\nkey P\nwait 0.2");
             Assert.True(warthog.IsRunning());
+            Assert.True(Sound("Warthog", "Warthog").isPlaying);
 
             Dictionary<string, Unit> destroyed = Destroyed(() => player.Do("wait 4"));
 
