@@ -181,6 +181,8 @@ using UnityEngine;
 						
 						// turn around for next strike
 						Vector3 position = m_currentTargetEffect.transform.position;
+						// Measured at the flight height, so the start stays level with the aircraft.
+						position.y = m_height;
 						Vector3 offset = position - transform.position;
 						// The aircraft starts StartRadius from the target on the side it came
 						// from, so each run turns it back.

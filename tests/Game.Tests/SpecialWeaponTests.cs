@@ -206,6 +206,7 @@ public class SpecialWeaponTests
 
             player.Do(TapOn(new Vector3(0f, 0f, 8f)) + "wait 1");
             Assert.True(airstrike.IsRunning());
+            Assert.Equal(6f, airstrike.transform.position.y, 3);
             Dictionary<string, Unit> destroyed = Destroyed(() => player.Do("wait 8"));
 
             Assert.Equal(Unit.PrecisionAirstrike, destroyed["IntelGuard"]);
