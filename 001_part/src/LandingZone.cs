@@ -63,9 +63,10 @@ using System;
 		/// </summary>
 		bool m_paused;
 		/// <summary>
-		/// The saved speed of all particle effects so we can restore after a resumption
+		/// The saved speed of all particle effects so we can restore after a resumption; null while
+		/// not slowed
 		/// </summary>
-		float m_saveEffectSpeed;
+		float? m_saveEffectSpeed;
 		/// <summary>
 		/// Is this launch site on? 
 		/// </summary>
@@ -197,11 +198,12 @@ using System;
 		{
 			m_paused = false;
 			// Restores the speed Slow saved from InUseEffect; both effects get that one value, and
-			// if Slow never ran it is 0.
-			if (InUseEffect)
-				InUseEffect.particleSystem.playbackSpeed = m_saveEffectSpeed;
-			if (NotInUseEffect)
-				NotInUseEffect.particleSystem.playbackSpeed = m_saveEffectSpeed;
+			// if Slow never ran the speeds are left as they are.
+			if (InUseEffect && m_saveEffectSpeed.HasValue)
+				InUseEffect.particleSystem.playbackSpeed = m_saveEffectSpeed.Value;
+			if (NotInUseEffect && m_saveEffectSpeed.HasValue)
+				NotInUseEffect.particleSystem.playbackSpeed = m_saveEffectSpeed.Value;
+			m_saveEffectSpeed = null;
 			if (InUseEffect && InUseEffect.activeSelf)
 				InUseEffect.particleSystem.Play();
 			if (NotInUseEffect && NotInUseEffect.activeSelf)
@@ -211,8 +213,10 @@ using System;
 		public void Slow (float factor)
 		{
 			if (InUseEffect) {
-				// Saved before scaling so Resume can undo it; only InUseEffect's speed is saved.
-				m_saveEffectSpeed = InUseEffect.particleSystem.playbackSpeed;
+				// Saved before the first scaling so Resume can undo it; only InUseEffect's speed is
+				// saved.
+				if (!m_saveEffectSpeed.HasValue)
+					m_saveEffectSpeed = InUseEffect.particleSystem.playbackSpeed;
 				InUseEffect.particleSystem.playbackSpeed *= factor;
 			}
 			if (NotInUseEffect)

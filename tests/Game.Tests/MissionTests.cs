@@ -57,6 +57,8 @@ public class MissionTests
         {
             Mission mission = UnityEngine.Object.FindObjectOfType<GameplayManager>().Missions[0];
             Transform helicopter = UnityEngine.Object.FindObjectOfType<Helicopter>().transform;
+            ParticleSystem padLights = LevelPrefabs.Particles(new GameObject("PadLights"), 0f);
+            GameObject.Find("FieldPad").GetComponent<LandingZone>().NotInUseEffect = padLights.gameObject;
             player.Do(Start + "\ntouch 640 600\nwait 2");
 
             player.Do("key P\nwait 0.1");
@@ -74,6 +76,7 @@ public class MissionTests
             Assert.Null(GameObject.Find("PausePanel"));
             Assert.InRange(mission.TimeLeft.Value, timeLeft - 1.2f, timeLeft - 0.8f);
             Assert.NotEqual(position, helicopter.position);
+            Assert.Equal(1f, padLights.playbackSpeed);
             Assert.Empty(player.Errors);
         }
     }
