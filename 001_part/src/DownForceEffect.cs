@@ -57,6 +57,8 @@ public class DownForceEffect : MonoBehaviour, IPausable
             transform.RotateAround(pos, transform.right, m_direction ? s*time : -(s*time));
 
             var rot = transform.rotation.eulerAngles;
+            // Euler angles run 0 to 360, so a backward tilt is taken as the negative angle it is.
+            if (rot.x > 180) rot.x -= 360;
             // Flips the sway direction once the x tilt passes Extent.
             if (rot.x < -Extent || rot.x > Extent)
             {

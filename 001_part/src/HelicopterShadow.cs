@@ -31,6 +31,8 @@ public class HelicopterShadow : MonoBehaviour
     private void Update()
     {
         var rot = m_helicopter.transform.rotation.eulerAngles;
+        // Euler angles run 0 to 360, so a nose-up pitch is taken as the negative angle it is.
+        if (rot.x > 180) rot.x -= 360;
         var pos = m_helicopter.transform.position;
         // The starting position is used as an offset from the helicopter.
         var op = m_originalPosition + pos;

@@ -22,12 +22,18 @@ public class Vision : MonoBehaviour
             Luminence = luminence;
             NoiseFactor = noiseFactor;
 
-            // Each call creates a new material.
+            // Each call creates a new material, so the previous one is released.
+            if (mat) Destroy(mat);
             mat = new Material(VisionShader);
             // Only the green channel of Luminence is used, for all four components.
             mat.SetVector("lum", new Vector4(Luminence.g, Luminence.g, Luminence.g, Luminence.g));
             mat.SetFloat("noiseFactor", NoiseFactor);
         }
+    }
+
+    private void OnDestroy()
+    {
+        if (mat) Destroy(mat);
     }
 
     /// <summary>
