@@ -77,6 +77,7 @@ using UnityEngine;
 		ParticleSystem m_cursorEffect;
 		ParticleSystem m_currentTargetEffect;
 		AudioSource m_flyingAudioSource;
+		bool m_flyingAudioPaused;
 		
 		protected override void Awake () {
 		    SpecialWeaponDetails swp = MonoGlobalSingleton<GameState>.Instance.GetSpecialWeapon(Unit.PrecisionAirstrike);
@@ -180,6 +181,8 @@ using UnityEngine;
 						
 						// turn around for next strike
 						Vector3 position = m_currentTargetEffect.transform.position;
+						// Measured at the flight height, so the start stays level with the aircraft.
+						position.y = m_height;
 						Vector3 offset = position - transform.position;
 						// The aircraft starts StartRadius from the target on the side it came
 						// from, so each run turns it back.
@@ -231,13 +234,16 @@ using UnityEngine;
 		public override void Pause() {
 			base.Pause ();
 			
+			m_flyingAudioPaused = m_flyingAudioSource.isPlaying;
 			if (m_flyingAudioSource.isPlaying)
 				m_flyingAudioSource.Pause();
 		}
 		public override void Resume() {
 			base.Resume ();
 			
-			if (m_flyingAudioSource.isPlaying)
+			// A paused source reports isPlaying false, so the flag Pause set says what to carry on.
+			if (m_flyingAudioPaused)
 				m_flyingAudioSource.Play ();
+			m_flyingAudioPaused = false;
 		}
 	}
