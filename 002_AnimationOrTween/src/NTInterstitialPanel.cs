@@ -192,6 +192,7 @@ public class NTInterstitialPanel : MonoBehaviour
 		ExitButton.gameObject.SetActive(true);
 		m_texture.enabled = true;
 		m_button.enabled = true;
+		ExitButton.enabled = true;
 		GetComponent<Collider>().enabled = true;
 		ExitButton.GetComponent<Collider>().enabled = true;
 

@@ -212,6 +212,8 @@ public class LibraryStoreTests
         Assert.True(panel.Show());
         Assert.Same(art, panel.GetComponent<UITexture>().mainTexture);
         Assert.True(panel.ExitButton.gameObject.activeSelf);
+        panel.ExitButton.OnPress(true);
+        Assert.Equal(panel.ExitButton.pressed, panel.ExitButton.GetComponent<TweenColor>().to);
         Launches.Click(panel);
 
         Assert.False(panel.IsShowing);
