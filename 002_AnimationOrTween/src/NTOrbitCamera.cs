@@ -284,6 +284,7 @@ public class NTOrbitCamera : MonoBehaviour
 			if (m_dragging)
 			{
 				transform.RotateAround(Target.position, Vector3.up, m_offsetX * (Reverse ? -DragSpeed : DragSpeed));
+				m_offsetX = 0.0f;
 				m_timerTillAutomation = Time.time + TimeTillAutomation;
 			}
 

@@ -66,6 +66,13 @@ public class LibraryCameraTests
 
         Near(Turned(10f), orbit.transform.position);
         Assert.Equal(2, events.Count);
+
+        // Held still after the move, the camera stays where the move left it.
+        Engine.PointerDown(new Vector2(500f, 400f));
+        Engine.Frame(FrameTime);
+        Engine.PointerMove(new Vector2(540f, 400f));
+        Engine.Run(0.5f, FrameTime);
+        Near(Turned(20f), orbit.transform.position);
     }
 
     [Fact]
