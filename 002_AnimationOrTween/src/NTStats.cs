@@ -175,6 +175,8 @@ public class NTStats : MonoGlobalSingleton<NTStats>  {
     /// Records the launch counts at purchase time, e.g. a purchase on the fifth start stores 5.
     /// </summary>
     public void PurchaseMade() {
+        m_lastPurchaseStarts = AppStarts;
+        m_lastPurchaseInits = AppInits;
         EncryptedPlayerPrefs.SetInt(k_lastPurchaseAppStartsKey, AppStarts, false);
         EncryptedPlayerPrefs.SetInt(k_lastPurchaseAppInitsKey, AppInits, false);
     }
@@ -245,10 +247,11 @@ public class NTStats : MonoGlobalSingleton<NTStats>  {
     }
 
     /// <summary>
-    /// A new key starts at the increment itself, not at its stored value.
+    /// A key not loaded yet starts at its stored value plus the increment.
     /// </summary>
     public void IncrementExtraStat(string key, int value = 1, bool save = false) {
         if (!m_extraStats.ContainsKey(key)) {
+            value += EncryptedPlayerPrefs.GetInt(k_statsKey + key, 0);
             EncryptedPlayerPrefs.SetInt(k_statsKey + key, value, false);
             m_extraStats.Add(key, value);
         } else {

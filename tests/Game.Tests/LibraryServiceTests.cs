@@ -244,12 +244,15 @@ public class LibraryServiceTests
             stats.SetupExtraStats(new string[] { "Kills" }, 5);
             stats.IncrementExtraStat("Kills", 2);
             stats.SetExtraStat("Deaths", 4);
+            stats.IncrementExtraStat("Wins", 3);
             stats.SaveExtraStats();
 
             stats = LaunchStats();
             stats.SetupExtraStats(new string[] { "Kills", "Deaths" });
+            stats.IncrementExtraStat("Wins");
             Assert.Equal(7, stats.GetExtraStat("Kills", 0));
             Assert.Equal(4, stats.GetExtraStat("Deaths", 0));
+            Assert.Equal(4, stats.GetExtraStat("Wins", 0));
 
             stats.ResetStats();
             Assert.Equal(0, stats.GetExtraStat("Kills", 0));
