@@ -43,7 +43,7 @@ public class NTLeaderboards : MonoGlobalSingleton<NTLeaderboards>
 	/// </summary>
 	public void GetLeaderboardScores(string name)
 	{
-		Social.LoadScores(name, ScoresRetrieved);
+		Social.LoadScores(k_leaderboardKey + name, ScoresRetrieved);
 	}
 	
 	public int GetPlayerLeaderboardScore(string name)

@@ -173,22 +173,23 @@ public class NTPlatformServices : MonoGlobalSingleton<NTPlatformServices>
     }
 
     /// <summary>
-    /// ReportProgress ignores any value not above the stored one, so this never lowers progress.
+    /// The only call that lowers progress: ReportProgress otherwise ignores any value not above the
+    /// stored one.
     /// </summary>
     public void AchievementReset(string name)
     {
-        ReportProgress(name, 0);
+        ReportProgress(name, 0, true);
     }
 
     public void AchievementsReset(string[] acheievments)
     {
         foreach (string acheievment in acheievments)
         {
-            ReportProgress(acheievment, 0);
+            ReportProgress(acheievment, 0, true);
         }
     }
 
-    void ReportProgress(string name, int value)
+    void ReportProgress(string name, int value, bool reset = false)
     {
 
         // Read from storage rather than the cache so names not listed in Achievements still work.
@@ -196,9 +197,9 @@ public class NTPlatformServices : MonoGlobalSingleton<NTPlatformServices>
 
         int diffValue = value - achievedValue;
 
-        // Progress only moves upward and an achieved entry is frozen; resets and repeated values
-        // stop here.
-        if (diffValue <= 0 || achievedValue >= k_maxValue)
+        // Progress only moves upward and an achieved entry is frozen, except for a reset; repeated
+        // values stop here.
+        if (!reset && (diffValue <= 0 || achievedValue >= k_maxValue))
             return;
 
         // The achieved event and the analytics event fire only on the call that first crosses 100.

@@ -329,7 +329,7 @@ public class LibraryServiceTests
     }
 
     [Fact]
-    public void AchievementsOnlyRiseAndAreAnnouncedOnceAndKept()
+    public void AchievementsOnlyRiseTillResetAndAreAnnouncedOnceAndKept()
     {
         Launches.WithPrefsFile(() =>
         {
@@ -343,7 +343,6 @@ public class LibraryServiceTests
             Assert.Equal(75, services.GetAchievementProgress("Ace"));
             services.AchievementIncrement("Ace", 30);
             services.AchievementCompleted("Ace");
-            services.AchievementReset("Ace");
             services.SetLeaderboardScore("Level1", 42);
 
             Assert.Equal(new string[] { "Ace" }, achieved);
@@ -353,6 +352,10 @@ public class LibraryServiceTests
             Assert.Equal(105, NTPlatformServices.Instance.GetAchievementProgress("Ace"));
             Assert.False(NTPlatformServices.Instance.IsAchievementAchieved("Pilot"));
             Assert.Equal(42, NTPlatformServices.Instance.GetLeaderboardScore("Level1"));
+
+            NTPlatformServices.Instance.AchievementReset("Ace");
+            LaunchPlatformServices();
+            Assert.Equal(0, NTPlatformServices.Instance.GetAchievementProgress("Ace"));
         });
     }
 
