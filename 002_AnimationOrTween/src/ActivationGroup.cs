@@ -74,11 +74,10 @@ public class ActivationGroup
             if (String.Compare(Ids[i], id) == 0)
             {
                 m_currentId = i;
-                EncryptedPlayerPrefs.SetString(m_activationGroupKey + Key, Ids[i], false);
+                EncryptedPlayerPrefs.SetString(m_activationGroupKey + Key, Ids[i], true);
                 return true;
             }
         }
-        // Save runs only when no id matched; a successful change is not flushed here.
         EncryptedPlayerPrefs.Save();
         return false;
     }

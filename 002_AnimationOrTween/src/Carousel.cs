@@ -109,6 +109,15 @@ public class Carousel : MonoBehaviour
 		}
 	}
 
+    void OnDestroy()
+    {
+        if (m_camera)
+        {
+            m_camera.CameraStartRotating -= OnCameraStartRotating;
+            m_camera.CameraEndRotating -= OnCameraEndRotating;
+        }
+    }
+
     public void RemoveItem(string name)
     {
         // Only deactivates matching items; they stay in m_items, so spacing and Show are

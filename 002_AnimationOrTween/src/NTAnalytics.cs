@@ -88,10 +88,15 @@ public class NTAnalytics : MonoGlobalSingleton<NTAnalytics>
 	}
 
 	/// <summary>
-	/// Not guarded by m_ended, so OnEndSession can fire even when no session was started.
+	/// Like StartSession, guarded by the key and m_ended, so OnEndSession fires once per started session.
 	/// </summary>
 	private void EndSession()
 	{
+		if (!m_useFlurry || m_ended)
+		{
+			return;
+		}
+
 		if (OnEndSession != null)
 		{
 			OnEndSession();

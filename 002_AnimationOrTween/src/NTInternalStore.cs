@@ -17,7 +17,7 @@ public class NTInternalStore : MonoGlobalSingleton<NTInternalStore> {
 	private const string k_internalProductPurchase = "InternalProductPurchase";
 	private const string k_firstUsage = "InternalStoreFirstUsage";
 
-	private Dictionary<string, int> m_storeValues;
+	private Dictionary<string, int> m_storeValues = new Dictionary<string, int>();
 	private Dictionary<string, NTInternalProduct> m_products;
 	private Dictionary<string, ActivationGroup> m_activationGroups;
 	private Dictionary<string,int> m_maxUpgrades;
@@ -284,7 +284,7 @@ public class NTInternalStore : MonoGlobalSingleton<NTInternalStore> {
 
 	public bool UseConsumable(string consumableId, int amount, out int newQuantity)
 	{
-		if(m_storeValues.ContainsKey(consumableId))
+		if(m_storeValues.ContainsKey(consumableId) && m_storeValues[consumableId] >= amount)
 		{
 			newQuantity = m_storeValues[consumableId] - amount;
 			EncryptedPlayerPrefs.SetInt(k_internalStoreValuesKey + consumableId, newQuantity,false);

@@ -15,7 +15,7 @@ public class NTObjectButton : MonoBehaviour
     /// <summary>
     /// Start overwrites this with ScreenMaxY scaled by the screen height.
     /// </summary>
-    float m_screenMaxY = Screen.height;
+    float m_screenMaxY;
 
 
     [NonSerialized]
