@@ -244,12 +244,15 @@ public class LibraryServiceTests
             stats.SetupExtraStats(new string[] { "Kills" }, 5);
             stats.IncrementExtraStat("Kills", 2);
             stats.SetExtraStat("Deaths", 4);
+            stats.IncrementExtraStat("Wins", 3);
             stats.SaveExtraStats();
 
             stats = LaunchStats();
             stats.SetupExtraStats(new string[] { "Kills", "Deaths" });
+            stats.IncrementExtraStat("Wins");
             Assert.Equal(7, stats.GetExtraStat("Kills", 0));
             Assert.Equal(4, stats.GetExtraStat("Deaths", 0));
+            Assert.Equal(4, stats.GetExtraStat("Wins", 0));
 
             stats.ResetStats();
             Assert.Equal(0, stats.GetExtraStat("Kills", 0));
@@ -326,7 +329,7 @@ public class LibraryServiceTests
     }
 
     [Fact]
-    public void AchievementsOnlyRiseAndAreAnnouncedOnceAndKept()
+    public void AchievementsOnlyRiseTillResetAndAreAnnouncedOnceAndKept()
     {
         Launches.WithPrefsFile(() =>
         {
@@ -340,7 +343,6 @@ public class LibraryServiceTests
             Assert.Equal(75, services.GetAchievementProgress("Ace"));
             services.AchievementIncrement("Ace", 30);
             services.AchievementCompleted("Ace");
-            services.AchievementReset("Ace");
             services.SetLeaderboardScore("Level1", 42);
 
             Assert.Equal(new string[] { "Ace" }, achieved);
@@ -350,6 +352,10 @@ public class LibraryServiceTests
             Assert.Equal(105, NTPlatformServices.Instance.GetAchievementProgress("Ace"));
             Assert.False(NTPlatformServices.Instance.IsAchievementAchieved("Pilot"));
             Assert.Equal(42, NTPlatformServices.Instance.GetLeaderboardScore("Level1"));
+
+            NTPlatformServices.Instance.AchievementReset("Ace");
+            LaunchPlatformServices();
+            Assert.Equal(0, NTPlatformServices.Instance.GetAchievementProgress("Ace"));
         });
     }
 
