@@ -1790,11 +1790,13 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
     void TurnOffPhysics()
     {
         // Velocity is cleared before the body becomes kinematic, because a kinematic body's
-        // velocity cannot be set afterwards.
+        // velocity cannot be set afterwards. A velocity Slow saved is dropped too, so Resume
+        // leaves the body kinematic.
         if (!rigidbody.isKinematic)
         {
             rigidbody.velocity = Vector3.zero;
             rigidbody.isKinematic = true;
+            m_saveVelocity = null;
         }
     }
 
