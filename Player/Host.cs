@@ -245,7 +245,7 @@ public class Host
     }
 
     /// A frame that carries an input change lasts one fixed step, so that scripts reading input edges in
-    /// FixedUpdate (InputManager, GamePad) see each edge once, as Update does.
+    /// FixedUpdate (GamePad) see each edge once, as Update does.
     private static void InputFrame()
     {
         Engine.Frame(Engine.FixedStep);

@@ -135,10 +135,6 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
     /// </summary>
     private float m_saveLockOnEffectSpeed;
     /// <summary>
-    /// Whether the pause event paused the lock on sound, so we can resume it
-    /// </summary>
-    private bool m_lockonSoundPaused;
-    /// <summary>
     /// Pause event smoke effect speed, so we can resume properly
     /// </summary>
     private float m_saveSmokeSpeed;
@@ -787,7 +783,7 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
             m_dust.particleSystem.Clear(true);
             m_dust.particleSystem.Play();
             // Dust speed reuses the last value saved by Pause or Slow; before either has run it is
-            // normal speed.
+            // 1, the normal speed.
             m_dust.particleSystem.playbackSpeed = m_saveDustEffectSpeed;
         }
     }
@@ -1485,10 +1481,10 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
         }
         CurrentSpeed = rigidbody.velocity.magnitude;
         
-        DistanceTravelled += CurrentSpeed;
+        DistanceTravelled += CurrentSpeed * Time.deltaTime;
         if (CurrentSpeed > (MaxSpeed - 1))
         {
-            DistanceTravelledAtFullSpeed += CurrentSpeed;
+            DistanceTravelledAtFullSpeed += CurrentSpeed * Time.deltaTime;
         }
 
         // use this to tilt the helicopter based on the direction of travel and acceleration. 
@@ -1697,14 +1693,13 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
 
         CurrentSpeed = rigidbody.velocity.magnitude;
 
-        // DistanceTravelled adds the speed on every physics step and is not multiplied by time, so
-        // it grows with the step rate rather than in world units.
-        DistanceTravelled += CurrentSpeed;
+        // DistanceTravelled adds the distance covered in each physics step, in world units.
+        DistanceTravelled += CurrentSpeed * Time.deltaTime;
         // Full speed counts as anything within 1 unit of MaxSpeed; with MaxSpeed 10 any speed
         // above 9 counts.
         if (CurrentSpeed > (MaxSpeed - 1))
         {
-            DistanceTravelledAtFullSpeed += CurrentSpeed;
+            DistanceTravelledAtFullSpeed += CurrentSpeed * Time.deltaTime;
         }
 
         // use this to tilt the helicopter based on the direction of travel and acceleration. 
@@ -1790,8 +1785,8 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
     void TurnOffPhysics()
     {
         // Velocity is cleared before the body becomes kinematic, because a kinematic body's
-        // velocity cannot be set afterwards. A velocity Slow saved is dropped too, so Resume
-        // leaves the body kinematic.
+        // velocity cannot be set afterwards. A velocity saved by Slow is dropped, so Resume keeps
+        // the body kinematic.
         if (!rigidbody.isKinematic)
         {
             rigidbody.velocity = Vector3.zero;
@@ -1888,7 +1883,6 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
         if (m_lockonSound.isPlaying)
         {
             m_lockonSound.Pause();
-            m_lockonSoundPaused = true;
         }
         // Only a dynamic body has its velocities saved; Resume restores physics only when they
         // were saved, so a kinematic helicopter stays kinematic.
@@ -1952,11 +1946,6 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
             m_lockOnEffect.particleSystem.Play();
             m_lockOnEffect.particleSystem.playbackSpeed = m_saveLockOnEffectSpeed;
         }
-        if (m_lockonSoundPaused)
-        {
-            m_lockonSound.Play();
-            m_lockonSoundPaused = false;
-        }
         if (m_lockonSound.isPlaying)
         {
             m_lockonSound.pitch = 1f;
@@ -1982,8 +1971,12 @@ public class Helicopter : MonoBehaviour, IPausable, IDamagable
 
     public void Slow(float factor)
     {
-        // Slow multiplies the current speeds, so calling it twice with 0.5 gives 0.25. The saved
-        // values are those from just before this call, and Resume restores them.
+        // Slow multiplies the current speeds once; a second call before Resume is ignored, so the
+        // saved values stay those from just before the first call, and Resume restores them.
+        if (m_slowfactor != 1f)
+        {
+            return;
+        }
         m_slowfactor = factor;
 
         if (m_animator)
