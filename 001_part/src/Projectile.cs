@@ -119,11 +119,24 @@ public class Projectile : MonoBehaviour, IPausable
         m_distanceTravelled += Speed * m_elapsedTime;
 
         if (m_distanceTravelled > k_maxDistance)
+        {
+            // A missed seeking projectile releases its lock too; clearing Target stops the lock
+            // being taken again in the 0.1 second before removal.
+            if (TypeOfProjectile == ProjectileType.Seeking && Target != null)
+            {
+                Target.LockedOn(false);
+                Target = null;
+            }
             Destroy(gameObject, 0.1f);
+        }
     }
 
     void OnTriggerEnter(Collider otherCollider)
     {
+        // Already exploded: a second collider touched in the 0.1 second before removal is ignored.
+        if (m_destroyed)
+            return;
+
         GameObject effect = null;
 
 

@@ -195,6 +195,56 @@ public class GameplayTests
     }
 
     [Fact]
+    public void AnEnemyMissileThatRunsOutOfRangeReleasesItsLock()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Helicopter helicopter = UnityEngine.Object.FindObjectOfType<Helicopter>();
+            player.Do(Begin);
+            Projectile munition = GameObject.Find("MissileLauncher").GetComponentInChildren<ProjectileWeapon>().Munition;
+            Projectile missile = UnityEngine.Object.Instantiate(munition, new Vector3(40f, 6f, 0f), Quaternion.identity) as Projectile;
+            missile.Target = helicopter;
+            player.Do("wait 1");
+            Assert.NotNull(GameObject.Find("WarningIcon"));
+
+            player.Do("wait 5");
+
+            Assert.False(missile);
+            Assert.Null(GameObject.Find("WarningIcon"));
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AMissileTouchingTwoCollidersExplodesOnce()
+    {
+        Engine.Reset();
+        int explosions = 0;
+        Action count = () => ++explosions;
+        Projectile.OnExplode += count;
+        try
+        {
+            using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+            {
+                player.Do(Begin);
+                Projectile munition = (UnityEngine.Object.FindObjectOfType<Helicopter>().SecondayWeapon as ProjectileWeapon).Munition;
+                // The intel marker's trigger box stands on the ground.
+                UnityEngine.Object.Instantiate(munition, GameObject.Find("Intel").transform.position + Vector3.up * 0.1f, Quaternion.identity);
+
+                player.Do("wait 0.5");
+
+                Assert.Equal(1, explosions);
+                Assert.Empty(player.Errors);
+            }
+        }
+        finally
+        {
+            Projectile.OnExplode -= count;
+        }
+    }
+
+    [Fact]
     public void EachFlareFiredUsesOneAndAPadGivesThemBack()
     {
         Engine.Reset();
