@@ -94,11 +94,11 @@ public class Attacker : Navigable
 
     #region Public Methods
     /// <summary>
-    /// The position and rotation arguments are not passed to base.Reset.
+    /// The position and rotation arguments are passed to base.Reset.
     /// </summary>
     public override void Reset(Vector3? position = default(Vector3?), Quaternion? rotation = null)
     {
-        base.Reset();
+        base.Reset(position, rotation);
         m_enemies.Clear();
 
         if (m_originalEnemy != null)
@@ -263,7 +263,7 @@ public class Attacker : Navigable
                 }
             }
         }
-        else if (!m_detectionZone.collider.bounds.Contains(m_currentEnemy.TargetPosition))
+        else if (m_detectionZone && !m_detectionZone.collider.bounds.Contains(m_currentEnemy.TargetPosition))
         {
             m_currentEnemy = null;
         }

@@ -242,8 +242,13 @@ public class Navigable : Destructible, IPausable, IDamagable
 				// emission during small slowdowns.
 				m_dust.enableEmission = m_agent.velocity.magnitude > m_agent.speed - 0.05f; // .05f stop spare dust!
 			}
-			// TargetPosition only follows the transform while navigating, so other units aim at
-			// the last recorded spot otherwise.
+			// TargetPosition only follows the transform while the agent can move it, so other
+			// units aim at the last recorded spot otherwise.
+			m_targetPosition = transform.position;
+		}
+		// Without navigation the agent still moves the unit for OverrideNavigationDestination.
+		else if(m_agent && m_agent.enabled)
+		{
 			m_targetPosition = transform.position;
 		}
 	}
@@ -282,7 +287,7 @@ public class Navigable : Destructible, IPausable, IDamagable
 			// The count tracks overlapping hostile detectors; the action stays on until every one
 			// has lost detection.
 			m_detectionCount = detected ? m_detectionCount + 1 : m_detectionCount - 1;
-			if(TypeOfOnAction == ActionOnType.Detection)
+			if(TypeOfOnAction == ActionOnType.Detection || TypeOfOnAction == ActionOnType.DetectionAndTargeted)
 			{
 				m_performingAction = m_detectionCount > 0;
 				AlterAgent();
@@ -302,7 +307,7 @@ public class Navigable : Destructible, IPausable, IDamagable
 		base.Targeted(targeted);
 		// A change is ignored within one second of the last, stopping the action toggling each
 		// frame.
-		if(TypeOfOnAction == ActionOnType.Targeted && targeted != m_performingAction && Time.time > m_timer)
+		if((TypeOfOnAction == ActionOnType.Targeted || TypeOfOnAction == ActionOnType.DetectionAndTargeted) && targeted != m_performingAction && Time.time > m_timer)
 		{
 			m_timer = Time.time + k_timeIncrement;
 			m_performingAction = targeted;
@@ -359,7 +364,9 @@ public class Navigable : Destructible, IPausable, IDamagable
 		{
 			case NavigationType.Normal:
 				// Retreat walks back; index -1 returns null without raising the end event, so the
-				// unit stops at the start.
+				// unit stops at the start. At either end the index stays put, so a later resume or
+				// retreat steps on from there at once.
+				if(m_performingAction && TypeOfAction == ActionType.Retreat ? m_navIndex < 0 : m_navIndex >= NavigationPoints.Length) return null;
 				m_navIndex = m_performingAction && TypeOfAction == ActionType.Retreat ? --m_navIndex : ++m_navIndex;
 				if (m_navIndex < NavigationPoints.Length && m_navIndex > -1)
 				{

@@ -332,8 +332,102 @@ public class GameplayTests
             GameObject.Find("Raider").GetComponent<Destructible>().Hit(100, Unit.ActiveHelicopter, WeaponType.Projectile);
 
             Assert.Equal(LevelPrefabs.UnitHealth - 1, truck.Health);
+
+            truck.TypeOfAction = Navigable.ActionType.Retreat;
+            truck.Detected(false, false);
+            player.Do("wait 2");
+
+            Assert.True(truck.transform.position.x < -11f, truck.transform.position.ToString());
             Assert.Empty(player.Errors);
         }
+    }
+
+    [Fact]
+    public void AVehicleThatActsOnDetectionOrTargetingFreezesWhenDetected()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Raid(player);
+            Navigable truck = GameObject.Find("SupplyTruck").GetComponent<Navigable>();
+            truck.TypeOfAction = Navigable.ActionType.Freeze;
+            truck.TypeOfOnAction = Navigable.ActionOnType.DetectionAndTargeted;
+            truck.Detected(false, false);
+            Vector3 position = truck.transform.position;
+
+            player.Do("wait 1");
+
+            Assert.Equal(position, truck.transform.position);
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AChaserWithoutNavigationIsAimedAtWhereItDrivesTo()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Attacker raider = Raid(player);
+            raider.TypeOfNavigation = Navigable.NavigationType.None;
+            raider.transform.position = new Vector3(-13f, 0f, -8f);
+
+            player.Do("wait 3");
+
+            Assert.True(raider.transform.position.x > -12f, raider.transform.position.ToString());
+            Assert.True(Vector3.Distance(raider.TargetPosition, raider.transform.position) < 0.1f, raider.TargetPosition.ToString());
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnAttackerWithAPresetEnemyAndNoDetectionZoneEngagesIt()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            player.Do(Begin);
+            GameObject gun = GameObject.Find("AntiAircraftGun");
+            gun.SetActive(false);
+            GameObject sentry = UnityEngine.Object.Instantiate(gun, new Vector3(-6f, 0f, -4f), Quaternion.identity) as GameObject;
+            gun.SetActive(true);
+            UnityEngine.Object.Destroy(sentry.transform.Find("DetectionZone").gameObject);
+            sentry.GetComponent<Attacker>().CurrentEnemy = GameObject.Find("Depot");
+            player.Do("wait 0.1");
+            sentry.SetActive(true);
+
+            player.Do("wait 2");
+
+            Assert.True(GameObject.Find("Depot").GetComponent<Destructible>().Health < LevelPrefabs.FriendlyHealth);
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnAttackerResetToAPlaceStandsThere()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Attacker gun = GameObject.Find("AntiAircraftGun").GetComponent<Attacker>();
+
+            gun.Reset(new Vector3(6f, 0f, 15f), Quaternion.Euler(0f, 90f, 0f));
+
+            Assert.Equal(new Vector3(6f, 0f, 15f), gun.transform.position);
+            Assert.Equal(90f, gun.transform.rotation.eulerAngles.y, 3);
+        }
+    }
+
+    /// Ends the first mission without a kill camera, so the raid of the second sets off; hands back its raider.
+    private static Attacker Raid(PlayerHarness player)
+    {
+        player.Do(Begin);
+        foreach (Destructible target in UnityEngine.Object.FindObjectOfType<GameplayManager>().Missions[0].Targets)
+        {
+            target.Hit(100, Unit.NA, WeaponType.Projectile);
+        }
+        player.Do("wait 2");
+        return GameObject.Find("Raider").GetComponent<Attacker>();
     }
 
     [Fact]
