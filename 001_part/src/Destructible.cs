@@ -114,10 +114,10 @@ public class Destructible : MonoBehaviour, IPausable, IDamagable
     public int Priority { get { return AttackPriority; } }
 
     /// <summary>
-    /// Visibility is taken only from the first model renderer, and is false when there are none.
-    /// This reads m_modelRenderers, which stays null when no Model is assigned.
+    /// Visibility is taken only from the first model renderer, and is false when there are none,
+    /// as when no Model is assigned.
     /// </summary>
-    public bool IsVisible { get { return m_modelRenderers.Length > 0 ? m_modelRenderers[0].isVisible : false; } }
+    public bool IsVisible { get { return m_modelRenderers != null && m_modelRenderers.Length > 0 ? m_modelRenderers[0].isVisible : false; } }
     public Transform KillCamera { get; protected set; }
     public Unit KillerUnit { get; protected set; }
 
@@ -277,10 +277,19 @@ public class Destructible : MonoBehaviour, IPausable, IDamagable
         // re-enabled here.
         collider.enabled = true;
 
-        // Enable models
-        foreach(MeshRenderer modelRenderer in m_modelRenderers)
+        // The restored unit is no longer on fire
+        if (m_smokeEffect)
         {
-            modelRenderer.enabled = true;
+            Destroy(m_smokeEffect);
+        }
+
+        // Enable models
+        if (m_modelRenderers != null)
+        {
+            foreach(MeshRenderer modelRenderer in m_modelRenderers)
+            {
+                modelRenderer.enabled = true;
+            }
         }
         if (m_wreckageRenderers != null)
         {
@@ -468,9 +477,12 @@ public class Destructible : MonoBehaviour, IPausable, IDamagable
         }
 
         // Disable all the model renderers so the '--destroyed--' models can be shown
-        foreach(MeshRenderer modelRenderer in m_modelRenderers)
+        if (m_modelRenderers != null)
         {
-            modelRenderer.enabled = false;            
+            foreach(MeshRenderer modelRenderer in m_modelRenderers)
+            {
+                modelRenderer.enabled = false;            
+            }
         }
         if (m_wreckageRenderers != null)
         {

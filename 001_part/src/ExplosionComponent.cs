@@ -25,14 +25,15 @@ public class ExplosionComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// This restores the pose captured in Start and re-freezes the body, so Start must have run
-    /// before the first Reset.
+    /// This restores the pose captured in Start, re-freezes the body and turns the collider the
+    /// rest timer turned off back on, so Start must have run before the first Reset.
     /// </summary>
     public void Reset()
     {
         m_restTimer = null;
         transform.position = m_originalPosition;
         transform.rotation = m_originalRotation;
+        collider.enabled = true;
 
         m_explodedForceUsed = false;
         if (Force != Vector3.zero && rigidbody)

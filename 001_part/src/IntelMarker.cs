@@ -58,7 +58,8 @@ public class IntelMarker : MonoBehaviour
 		// With no guards the count is 0 and the decrement never reaches 0, so the marker stays as
 		// set in the Inspector.
 		m_enemiesLeft = Destructibles.Length;
-		LandingZone.gameObject.SetActive(false);
+		if (LandingZone)
+			LandingZone.gameObject.SetActive(false);
 	}
 
 	public void Reset()
@@ -67,7 +68,8 @@ public class IntelMarker : MonoBehaviour
 		// it.
 		Status = PickupStatus.Blocked;
 		m_enemiesLeft = Destructibles.Length;
-		LandingZone.gameObject.SetActive(false);
+		if (LandingZone)
+			LandingZone.gameObject.SetActive(false);
 		if (m_particleSystem)
 		{
 			m_particleSystem.Play();
@@ -97,7 +99,7 @@ public class IntelMarker : MonoBehaviour
 
 	void OnTriggerExit(Collider otherCollider)
 	{
-		if(Status == PickupStatus.PickedUp && otherCollider.GetComponent<Helicopter>())
+		if(Status == PickupStatus.PickedUp && LandingZone && otherCollider.GetComponent<Helicopter>())
 		{
 			// Leaving after pickup hides the landing zone again.
 			LandingZone.gameObject.SetActive(false);
@@ -112,7 +114,8 @@ public class IntelMarker : MonoBehaviour
 		if (m_enemiesLeft == 0)
 		{
 			Status = PickupStatus.Available;
-			LandingZone.gameObject.SetActive(true);
+			if (LandingZone)
+				LandingZone.gameObject.SetActive(true);
 			if (m_particleSystem)
 			{
 				m_particleSystem.Play();

@@ -479,6 +479,45 @@ public class GameplayTests
     }
 
     [Fact]
+    public void RestartPutsOutAUnitLeftOnFire()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Destructible bunker = GameObject.Find("Bunker").GetComponent<Destructible>();
+            player.Do(Begin);
+            bunker.Hit(5, Unit.ActiveHelicopter, WeaponType.Projectile);
+            Assert.NotNull(bunker.transform.Find("Smoke(Clone)"));
+
+            player.Do("click PauseButton\nclick RestartButton\nwait 0.5");
+
+            Assert.Null(bunker.transform.Find("Smoke(Clone)"));
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnExplodedPartCanBeHitAgainAfterAReset()
+    {
+        ExplosionComponent part = TestScene.Build("Parts", () =>
+        {
+            GameObject barrel = new GameObject("Barrel");
+            barrel.AddComponent<BoxCollider>();
+            barrel.AddComponent<Rigidbody>();
+            ExplosionComponent component = barrel.AddComponent<ExplosionComponent>();
+            component.Force = Vector3.up;
+            return component;
+        });
+        part.Explode();
+        Engine.Run(6f);
+        Assert.False(part.collider.enabled);
+
+        part.Reset();
+
+        Assert.True(part.collider.enabled);
+    }
+
+    [Fact]
     public void ACrashEndsTheLevelWithTheSummaryAndKeepsItsBestScore()
     {
         Engine.Reset();

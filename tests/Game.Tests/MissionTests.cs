@@ -377,6 +377,30 @@ public class MissionTests
         return Vector3.Distance(start, unit.position);
     }
 
+    [Fact]
+    public void IntelWithoutALandingZoneIsFreedByItsGuardAndReset()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            player.Do(Start);
+            GameObject cache = new GameObject("Cache");
+            cache.SetActive(false);
+            cache.AddComponent<BoxCollider>().isTrigger = true;
+            IntelMarker intel = cache.AddComponent<IntelMarker>();
+            intel.Destructibles = new Destructible[] { GameObject.Find("IntelGuard").GetComponent<Destructible>() };
+            cache.SetActive(true);
+            player.Do("wait 0.1");
+
+            intel.Destructibles[0].Hit(100, Unit.ActiveHelicopter, WeaponType.Projectile);
+            Assert.Equal(IntelMarker.PickupStatus.Available, intel.Status);
+            intel.Reset();
+
+            Assert.Equal(IntelMarker.PickupStatus.Blocked, intel.Status);
+            Assert.Empty(player.Errors);
+        }
+    }
+
     /// Runs the level for some seconds and returns the mission message titles shown, in order.
     private static List<string> Messages(PlayerHarness player, float seconds)
     {
