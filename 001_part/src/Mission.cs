@@ -179,6 +179,8 @@ using System;
 			GameplayManager.OnStateChanged -= GameStateChangedEvent;
 			Navigable.OnPathEndReached -= NavigableReachesEndOfPathEvent;
 			FlightBeacon.OnCollected -= FlightBeaconCollectedEvent;
+			if (GameplayType == GameType.Tutorial && MissionTutorial)
+				MissionTutorial.OnFinished -= TutorialFinishedEvent;
 		}
 		
 		/// <summary>
@@ -193,8 +195,8 @@ using System;
 		}
 		
 		private void Update() {
-			// game is paused or inactive
-			if (m_paused || ! m_playing || ! m_started)
+			// game is paused or inactive, or this mission is already decided
+			if (m_paused || ! m_playing || ! m_started || WasSuccessful != null)
 				return;
 
 			if (Debug.isDebugBuild) {
@@ -234,11 +236,11 @@ using System;
 					case GameType.Beacons:
 					case GameType.OrderedBeacons:
 						Failed();
-						break;
+						return;
 					case GameType.Protect:
 					case GameType.ProtectConvoy:
 						Succeeded();
-						break;
+						return;
 				}
 			}
 			
