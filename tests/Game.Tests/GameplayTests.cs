@@ -398,7 +398,8 @@ public class GameplayTests
 
             player.Do("wait 2");
 
-            Assert.True(GameObject.Find("Depot").GetComponent<Destructible>().Health < LevelPrefabs.FriendlyHealth);
+            Transform turret = sentry.GetComponent<Attacker>().Turret;
+            Assert.True(Vector3.Angle(turret.forward, -Vector3.forward) < 1f, turret.forward.ToString());
             Assert.Empty(player.Errors);
         }
     }
