@@ -195,6 +195,56 @@ public class GameplayTests
     }
 
     [Fact]
+    public void AnEnemyMissileThatRunsOutOfRangeReleasesItsLock()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Helicopter helicopter = UnityEngine.Object.FindObjectOfType<Helicopter>();
+            player.Do(Begin);
+            Projectile munition = GameObject.Find("MissileLauncher").GetComponentInChildren<ProjectileWeapon>().Munition;
+            Projectile missile = UnityEngine.Object.Instantiate(munition, new Vector3(40f, 6f, 0f), Quaternion.identity) as Projectile;
+            missile.Target = helicopter;
+            player.Do("wait 1");
+            Assert.NotNull(GameObject.Find("WarningIcon"));
+
+            player.Do("wait 5");
+
+            Assert.False(missile);
+            Assert.Null(GameObject.Find("WarningIcon"));
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AMissileTouchingTwoCollidersExplodesOnce()
+    {
+        Engine.Reset();
+        int explosions = 0;
+        Action count = () => ++explosions;
+        Projectile.OnExplode += count;
+        try
+        {
+            using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+            {
+                player.Do(Begin);
+                Projectile munition = (UnityEngine.Object.FindObjectOfType<Helicopter>().SecondayWeapon as ProjectileWeapon).Munition;
+                // The intel marker's trigger box stands on the ground.
+                UnityEngine.Object.Instantiate(munition, GameObject.Find("Intel").transform.position + Vector3.up * 0.1f, Quaternion.identity);
+
+                player.Do("wait 0.5");
+
+                Assert.Equal(1, explosions);
+                Assert.Empty(player.Errors);
+            }
+        }
+        finally
+        {
+            Projectile.OnExplode -= count;
+        }
+    }
+
+    [Fact]
     public void EachFlareFiredUsesOneAndAPadGivesThemBack()
     {
         Engine.Reset();
@@ -287,8 +337,103 @@ public class GameplayTests
             GameObject.Find("Raider").GetComponent<Destructible>().Hit(100, Unit.ActiveHelicopter, WeaponType.Projectile);
 
             Assert.Equal(LevelPrefabs.UnitHealth - 1, truck.Health);
+
+            truck.TypeOfAction = Navigable.ActionType.Retreat;
+            truck.Detected(false, false);
+            player.Do("wait 2");
+
+            Assert.True(truck.transform.position.x < -11f, truck.transform.position.ToString());
             Assert.Empty(player.Errors);
         }
+    }
+
+    [Fact]
+    public void AVehicleThatActsOnDetectionOrTargetingFreezesWhenDetected()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Raid(player);
+            Navigable truck = GameObject.Find("SupplyTruck").GetComponent<Navigable>();
+            truck.TypeOfAction = Navigable.ActionType.Freeze;
+            truck.TypeOfOnAction = Navigable.ActionOnType.DetectionAndTargeted;
+            truck.Detected(false, false);
+            Vector3 position = truck.transform.position;
+
+            player.Do("wait 1");
+
+            Assert.Equal(position, truck.transform.position);
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AChaserWithoutNavigationIsAimedAtWhereItDrivesTo()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Attacker raider = Raid(player);
+            raider.TypeOfNavigation = Navigable.NavigationType.None;
+            raider.transform.position = new Vector3(-13f, 0f, -8f);
+
+            player.Do("wait 3");
+
+            Assert.True(raider.transform.position.x > -12f, raider.transform.position.ToString());
+            Assert.True(Vector3.Distance(raider.TargetPosition, raider.transform.position) < 0.1f, raider.TargetPosition.ToString());
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnAttackerWithAPresetEnemyAndNoDetectionZoneEngagesIt()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            player.Do(Begin);
+            GameObject gun = GameObject.Find("AntiAircraftGun");
+            gun.SetActive(false);
+            GameObject sentry = UnityEngine.Object.Instantiate(gun, new Vector3(-6f, 0f, -4f), Quaternion.identity) as GameObject;
+            gun.SetActive(true);
+            UnityEngine.Object.Destroy(sentry.transform.Find("DetectionZone").gameObject);
+            sentry.GetComponent<Attacker>().CurrentEnemy = GameObject.Find("Depot");
+            player.Do("wait 0.1");
+            sentry.SetActive(true);
+
+            player.Do("wait 2");
+
+            Transform turret = sentry.GetComponent<Attacker>().Turret;
+            Assert.True(Vector3.Angle(turret.forward, -Vector3.forward) < 1f, turret.forward.ToString());
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnAttackerResetToAPlaceStandsThere()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Attacker gun = GameObject.Find("AntiAircraftGun").GetComponent<Attacker>();
+
+            gun.Reset(new Vector3(6f, 0f, 15f), Quaternion.Euler(0f, 90f, 0f));
+
+            Assert.Equal(new Vector3(6f, 0f, 15f), gun.transform.position);
+            Assert.Equal(90f, gun.transform.rotation.eulerAngles.y, 3);
+        }
+    }
+
+    /// Ends the first mission without a kill camera, so the raid of the second sets off; hands back its raider.
+    private static Attacker Raid(PlayerHarness player)
+    {
+        player.Do(Begin);
+        foreach (Destructible target in UnityEngine.Object.FindObjectOfType<GameplayManager>().Missions[0].Targets)
+        {
+            target.Hit(100, Unit.NA, WeaponType.Projectile);
+        }
+        player.Do("wait 2");
+        return GameObject.Find("Raider").GetComponent<Attacker>();
     }
 
     [Fact]
@@ -367,6 +512,45 @@ public class GameplayTests
             InputManager.OnClick -= click;
             InputManager.OnDoubleClick -= doubleClick;
         }
+    }
+
+    [Fact]
+    public void RestartPutsOutAUnitLeftOnFire()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1))
+        {
+            Destructible bunker = GameObject.Find("Bunker").GetComponent<Destructible>();
+            player.Do(Begin);
+            bunker.Hit(5, Unit.ActiveHelicopter, WeaponType.Projectile);
+            Assert.NotNull(bunker.transform.Find("Smoke(Clone)"));
+
+            player.Do("click PauseButton\nclick RestartButton\nwait 0.5");
+
+            Assert.Null(bunker.transform.Find("Smoke(Clone)"));
+            Assert.Empty(player.Errors);
+        }
+    }
+
+    [Fact]
+    public void AnExplodedPartCanBeHitAgainAfterAReset()
+    {
+        ExplosionComponent part = TestScene.Build("Parts", () =>
+        {
+            GameObject barrel = new GameObject("Barrel");
+            barrel.AddComponent<BoxCollider>();
+            barrel.AddComponent<Rigidbody>();
+            ExplosionComponent component = barrel.AddComponent<ExplosionComponent>();
+            component.Force = Vector3.up;
+            return component;
+        });
+        part.Explode();
+        Engine.Run(6f);
+        Assert.False(part.collider.enabled);
+
+        part.Reset();
+
+        Assert.True(part.collider.enabled);
     }
 
     [Fact]
