@@ -81,8 +81,8 @@ public class HelicopterDetails
 	
 	public void RefreshValues()
 	{
-		// Saved indices are read only once per instance, so later writes through Upgrade and
-		// SetActiveSkin keep the in-memory fields authoritative.
+		// Saved indices are read only once per instance (and again after ResetValues), so later
+		// writes through Upgrade and SetActiveSkin keep the in-memory fields authoritative.
 		if(m_refreshed)
 		{
 			return;
@@ -113,8 +113,9 @@ public class HelicopterDetails
 	
 	public void ResetValues()
 	{
-		// Only the saved keys are zeroed here; the in-memory indices and m_refreshed are
-		// untouched, so a refreshed instance keeps its current values until reloaded.
+		// The saved keys are zeroed and m_refreshed cleared, so the next read or upgrade reloads
+		// the zeroed indices.
+		m_refreshed = false;
 		string detailsId = GetId();
 		// These writes pass false and no Save call follows, unlike Upgrade.
 		EncryptedPlayerPrefs.SetInt(detailsId + k_speedKey, 0, false);

@@ -35,7 +35,8 @@ public class SpecialWeaponDetails
     //**********************************    
     public void RefreshValues()
     {
-        // Saved levels load only once per instance; later reads use the cached indices.
+        // Saved levels load only once per instance (again after ResetValues); later reads use the
+        // cached indices.
         if (m_refreshed)
         {
             return;
@@ -56,8 +57,10 @@ public class SpecialWeaponDetails
     {
         var id = UnitType.ToString();
 
-        // This writes level 0 but leaves the cached indices and the refreshed flag alone, so this
-        // instance keeps its old values.
+        // This writes level 0 and clears the refreshed flag, so the next read or upgrade reloads
+        // the zeroed indices.
+        m_refreshed = false;
+
         EncryptedPlayerPrefs.SetInt(id + k_damageKey, 0);
         EncryptedPlayerPrefs.SetInt(id + k_radiusKey, 0);
         EncryptedPlayerPrefs.SetInt(id + k_timeKey, 0);
