@@ -270,11 +270,16 @@ public class MenuTests
             player.Do("wait 0.5\nclick Arctic_SkinButton");
             Assert.True(landings.Evaluate(ChallengeType.Landed, Unit.NA, 0, landings.Amount));
             Assert.Equal(1, EncryptedPlayerPrefs.GetInt(hornet.Title + "MissileMax"));
+            SpecialWeaponDetails emp = GameState.Instance.SpecialWeapons[0];
+            GameState.Instance.Upgrade(Unit.Emp, UnitPart.NA, UnitPartProperty.TimeLength);
+            Assert.Equal(emp.TimeLength[1], emp.GetFloat(UnitPart.NA, UnitPartProperty.TimeLength));
 
             player.Do("click OptionsScreenButton\nclick ResetGameScreenButton\nclick ResetButton");
             Assert.Equal(UnityEngine.Object.FindObjectOfType<MenuManager>().ResetTextConfirmation, label.text);
             Assert.False(landings.IsComplete);
             Assert.Equal(0, EncryptedPlayerPrefs.GetInt(hornet.Title + "MissileMax"));
+            Assert.Equal(hornet.MissileCount[0], hornet.GetInt(UnitPart.SecondaryWeapon, UnitPartProperty.Amount));
+            Assert.Equal(emp.TimeLength[0], emp.GetFloat(UnitPart.NA, UnitPartProperty.TimeLength));
             Assert.Equal(0, EncryptedPlayerPrefs.GetInt(hornet.Title + "Skin"));
             Assert.Equal(Globals.Skins[0], hornet.HelicopterMaterial.mainTexture.name);
             Assert.Equal("ResetGameScreen", Shown(screens));
