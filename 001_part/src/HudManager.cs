@@ -258,10 +258,9 @@ public class HudManager : MonoBehaviour, IPausable
                     );
                 }
 
-                // Samples the pressed color from the first button actually added; if the first
-                // matching button had no special weapon, the list may still be empty and this
-                // indexes out of range.
-                if (m_originalColor == null)
+                // Samples the pressed color from the first button actually added; while no button
+                // with a special weapon has been added, it waits for a later one.
+                if (m_originalColor == null && m_specialWeaponButtons.Count > 0)
                 {
                     m_originalColor = m_specialWeaponButtons[0].Button.pressed;
                 }
@@ -290,15 +289,21 @@ public class HudManager : MonoBehaviour, IPausable
         if (m_timeOfDay == TimeOfDayState.Night)
         {
             ApplyFullScreenEffect(NightVisionShader, NightVisionColor, NightVisionNoiseFactor);
-            // The NightVision layer is drawn only at night. Both cameras are changed, so a kill
-            // camera must exist here.
+            // The NightVision layer is drawn only at night, on the kill camera too when there is
+            // one.
             m_mainCamera.cullingMask |= (1 << nightVisionLayerIndex);
-            m_killCamera.cullingMask |= (1 << nightVisionLayerIndex);
+            if (m_killCamera)
+            {
+                m_killCamera.cullingMask |= (1 << nightVisionLayerIndex);
+            }
         }
         else
         {
             m_mainCamera.cullingMask &= ~(1 << nightVisionLayerIndex);
-            m_killCamera.cullingMask &= ~(1 << nightVisionLayerIndex);
+            if (m_killCamera)
+            {
+                m_killCamera.cullingMask &= ~(1 << nightVisionLayerIndex);
+            }
         }
 
         if (GameplayManager.IsTutorial)
@@ -353,6 +358,8 @@ public class HudManager : MonoBehaviour, IPausable
         }
 
         m_missionMessageRoot.SetActive(false);
+        m_messages.Clear();
+        m_messageDialogShown = false;
         m_messageTimer = null;
         m_currentMission = null;
 
@@ -409,7 +416,8 @@ public class HudManager : MonoBehaviour, IPausable
     void Update()
     {
         // Once the display time runs out, the message tweens play in reverse. The dialog counts as
-        // shown until that tween finishes and MissionMessageTweenFinishedEvent clears it.
+        // shown until that tween finishes and MissionMessageTweenFinishedEvent clears it, or until
+        // Reset does.
         if(m_messageTimer != null && Time.time > m_messageTimer)
         {
             m_messageTimer = null;
@@ -955,8 +963,11 @@ public class HudManager : MonoBehaviour, IPausable
         m_mainCameraVision.UpdateShader(shader, color, noisefactor);
         m_mainCameraVision.enabled = true;
 
-        m_killCameraVision.UpdateShader(shader, color, noisefactor);
-        m_killCameraVision.enabled = true;
+        if (m_killCameraVision)
+        {
+            m_killCameraVision.UpdateShader(shader, color, noisefactor);
+            m_killCameraVision.enabled = true;
+        }
     }
 
     void RemoveFullScreenEffect()

@@ -52,6 +52,18 @@ public class GameplayTests
     }
 
     [Fact]
+    public void RestartingWhileMissionMessagesAreShownOrQueuedShowsOnlyTheNewRunsMessage()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1, true))
+        {
+            GameplayManager manager = UnityEngine.Object.FindObjectOfType<GameplayManager>();
+            player.Do(Begin + "key N\nwait 4\nclick PauseButton\nclick RestartButton\nwait 0.5\n" + Begin);
+            Assert.Equal(manager.Missions[0].MissionTitle, GameObject.Find("MissionMessage/Label").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
     public void HoldingTakesOffAndFliesTowardThePointAndReleasingStops()
     {
         Engine.Reset();

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -147,6 +148,25 @@ public class MissionTests
 
             Assert.InRange(Vector3.Angle(new Vector3(0f, 0f, -1f), Heading("Compass")), 0f, 3f);
             Assert.False(timer.enabled);
+        }
+    }
+
+    /// The HUD allows for a level without a kill camera (by day and at night) and for a special button without its weapon.
+    [Theory]
+    [InlineData(LevelScenes.Mission1, "BuildMission1", "SatelliteCamera", "NoCamera")]
+    [InlineData(LevelScenes.Mission2, "BuildMission2", "SatelliteCamera", "NoCamera")]
+    [InlineData(LevelScenes.Mission1, "BuildMission1", "SpecialButton_EMP", "SpecialButton_None")]
+    public void HudSetsUpWithoutAnOptionalPart(string scene, string builder, string part, string rename)
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(scene))
+        {
+            // The level is built again with the part renamed before its scripts wake and look for it.
+            MethodInfo build = typeof(LevelScenes).GetMethod(builder, BindingFlags.NonPublic | BindingFlags.Static);
+            Engine.RegisterScene(scene, () => { build.Invoke(null, null); GameObject.Find(part).name = rename; });
+            Engine.LoadScene(scene);
+            player.Do(Start);
+            Assert.Empty(player.Errors);
         }
     }
 
