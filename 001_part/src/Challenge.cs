@@ -29,6 +29,8 @@ public class Challenge
     {
         get
         {
+            SetId();
+
             return (float)EncryptedPlayerPrefs.GetInt(k_challengeProgressKey + m_id, 0) / (float)Amount;
         }
     }
@@ -37,6 +39,8 @@ public class Challenge
     {
         get
         {
+            SetId();
+
             return EncryptedPlayerPrefs.GetInt(k_challengeProgressKey + m_id, 0);
         }
     }

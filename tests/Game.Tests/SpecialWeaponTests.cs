@@ -278,6 +278,18 @@ public class SpecialWeaponTests
     }
 
     [Fact]
+    public void AChallengeReadsItsOwnSavedProgressInALaterSession()
+    {
+        Engine.Reset();
+        Challenge landings = new Challenge { Title = "Land 3 times", TypeOfChallenge = ChallengeType.Landed, Period = ChallengePeriod.Total, Amount = 3 };
+        Assert.False(landings.Evaluate(ChallengeType.Landed, Unit.NA, 0, 2));
+
+        Challenge later = new Challenge { Title = "Land 3 times", Amount = 3 };
+        Assert.Equal(2, later.Progress);
+        Assert.Equal(2f / 3f, later.Percentage);
+    }
+
+    [Fact]
     public void ASessionChallengeCountsEachLevelOnItsOwnWhileATotalOneAddsThemUp()
     {
         Engine.Reset();
