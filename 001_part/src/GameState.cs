@@ -368,9 +368,8 @@ public class Level
         Locked = false;
         BestScore = EncryptedPlayerPrefs.GetInt(k_levelScoreKey + Scene);
 
-        // Times are stored as int ticks; one tick is 100 ns, so anything past about 214 seconds
-        // overflows the int cast.
-        BestTime = TimeSpan.FromTicks(EncryptedPlayerPrefs.GetInt(k_levelTimeKey + Scene, (int)TimeSpan.Zero.Ticks));
+        // Times are stored as int milliseconds, so runs of up to about 24 days fit.
+        BestTime = TimeSpan.FromMilliseconds(EncryptedPlayerPrefs.GetInt(k_levelTimeKey + Scene, (int)TimeSpan.Zero.TotalMilliseconds));
     }
 
     public void Process(int score , TimeSpan time)
@@ -382,13 +381,13 @@ public class Level
             EncryptedPlayerPrefs.SetInt(k_levelScoreKey + Scene, score);
         }
 
-        var savedTime = TimeSpan.FromTicks(EncryptedPlayerPrefs.GetInt(k_levelTimeKey + Scene, (int)TimeSpan.Zero.Ticks));
+        var savedTime = TimeSpan.FromMilliseconds(EncryptedPlayerPrefs.GetInt(k_levelTimeKey + Scene, (int)TimeSpan.Zero.TotalMilliseconds));
 
         // A saved time of zero means no run yet, so any first time is recorded; after that only
         // faster times replace it.
         if (savedTime == TimeSpan.Zero || savedTime > time)
         {
-            EncryptedPlayerPrefs.SetInt(k_levelTimeKey + Scene, (int)time.Ticks);
+            EncryptedPlayerPrefs.SetInt(k_levelTimeKey + Scene, (int)time.TotalMilliseconds);
         }
     }
 }

@@ -369,6 +369,16 @@ public class GameplayTests
         }
     }
 
+    [Fact]
+    public void ARunOverThreeAndAHalfMinutesIsKeptAsTheBestTimeUntilAFasterOne()
+    {
+        Engine.Reset();
+        Level level = new Level { Scene = LevelScenes.Mission1 };
+        level.Process(0, TimeSpan.FromMinutes(4));
+        level.Process(0, TimeSpan.FromMinutes(5));
+        Assert.Equal(240000, EncryptedPlayerPrefs.GetInt("LevelTime" + LevelScenes.Mission1)); // milliseconds
+    }
+
     /// The screen point (as typed) half a unit above an object.
     private static string Over(string name)
     {
