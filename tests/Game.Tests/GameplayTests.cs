@@ -52,6 +52,18 @@ public class GameplayTests
     }
 
     [Fact]
+    public void RestartingWhileMissionMessagesAreShownOrQueuedShowsOnlyTheNewRunsMessage()
+    {
+        Engine.Reset();
+        using (PlayerHarness player = new PlayerHarness(LevelScenes.Mission1, true))
+        {
+            GameplayManager manager = UnityEngine.Object.FindObjectOfType<GameplayManager>();
+            player.Do(Begin + "key N\nwait 4\nclick PauseButton\nclick RestartButton\nwait 0.5\n" + Begin);
+            Assert.Equal(manager.Missions[0].MissionTitle, GameObject.Find("MissionMessage/Label").GetComponent<UILabel>().text);
+        }
+    }
+
+    [Fact]
     public void HoldingTakesOffAndFliesTowardThePointAndReleasingStops()
     {
         Engine.Reset();
@@ -574,6 +586,16 @@ public class GameplayTests
             Assert.Equal(100, EncryptedPlayerPrefs.GetInt("LevelScore" + LevelScenes.Mission1));
             Assert.Empty(player.Errors);
         }
+    }
+
+    [Fact]
+    public void ARunOverThreeAndAHalfMinutesIsKeptAsTheBestTimeUntilAFasterOne()
+    {
+        Engine.Reset();
+        Level level = new Level { Scene = LevelScenes.Mission1 };
+        level.Process(0, TimeSpan.FromMinutes(4));
+        level.Process(0, TimeSpan.FromMinutes(5));
+        Assert.Equal(240000, EncryptedPlayerPrefs.GetInt("LevelTime" + LevelScenes.Mission1)); // milliseconds
     }
 
     /// The screen point (as typed) half a unit above an object.
